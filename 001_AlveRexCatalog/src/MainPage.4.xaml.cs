@@ -1,0 +1,5 @@
+namespace AlveRex.Catalog;
+
+public partial class MainPage : ContentPage
+{
+}

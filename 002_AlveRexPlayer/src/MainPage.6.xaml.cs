@@ -1,0 +1,18 @@
+using Microsoft.Maui.Storage;
+using AlveRex.Shared.Models;
+using AlveRex.Shared.Services;
+
+namespace AlveRex.Player;
+
+public partial class MainPage : ContentPage, IQueryAttributable
+{
+    private sealed partial class PageHelper
+    {
+        /// <summary>
+        /// Creating a PageHelper runs no setup and has no side effects.
+        /// </summary>
+        public PageHelper()
+        {
+        }
+    }
+}
