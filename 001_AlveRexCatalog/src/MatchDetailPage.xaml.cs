@@ -4,6 +4,27 @@ namespace AlveRex.Catalog;
 
 public partial class MatchDetailPage : ContentPage, IQueryAttributable
 {
+    private readonly MatchDetailViewModel _viewModel;
+
+    public MatchDetailPage()
+    {
+        InitializeComponent();
+        BindingContext = _viewModel = MauiProgram.Services.GetRequiredService<MatchDetailViewModel>();
+        DetailSectionsHost.Content = BuildDetailSections();
+    }
+
+    /// <summary>
+    /// Takes the match from "id" (or "matchId"); the labels load on appearing, the tabs here.
+    /// </summary>
+    public void ApplyQueryAttributes(IDictionary<string, object> query)
+    {
+        if ((query.TryGetValue("id", out var id) || query.TryGetValue("matchId", out id)) && int.TryParse(id?.ToString(), out var matchId))
+        {
+            MatchId = matchId;
+            _ = _viewModel.LoadAsync(matchId);
+        }
+    }
+
     /// <summary>
     /// Builds all three tab sections at once. Each section's IsVisible follows its tab flag, so
     /// switching tabs never rebuilds the views.

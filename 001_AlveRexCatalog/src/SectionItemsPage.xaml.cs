@@ -22,6 +22,12 @@ public partial class SectionItemsPage : ContentPage
         // null before it.
         grouping();
 
+        // The items list (header notices, items, footer) is ItemsTemplateScopes' code form of the
+        // page's template; the view model comes from the app's services and shows the pending section.
+        ItemsHost.Content = (View)new ItemsTemplateScopes(this).LoadDataTemplate();
+        var viewModel = MauiProgram.Services.GetRequiredService<SectionItemsViewModel>();
+        BindingContext = viewModel;
+        viewModel.LoadFromPending();
 
     }
 

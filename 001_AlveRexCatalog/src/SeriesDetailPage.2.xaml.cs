@@ -8,6 +8,11 @@ namespace AlveRex.Catalog
     {
         private sealed partial class SeasonTemplateScope
         {
+            /// <summary>The scopes around the template (the page first), searched for resources.</summary>
+            private readonly object[] parentValues;
+
+            internal SeasonTemplateScope (params object[] parentValues) => this.parentValues = parentValues;
+
             internal object LoadDataTemplate ()
             {
                 var border = new Border ();
@@ -57,9 +62,9 @@ namespace AlveRex.Catalog
 
             private static bool TryGetResource (object element, string key, out object value)
             {
-                // IsResourcesCreated is checked first so that reading Resources does not create an
-                // empty dictionary on elements that have none.
-                if (element is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue (key, out value))
+                // IResourcesProvider (and its IsResourcesCreated) is internal to MAUI, so the
+                // element's public Resources is read; elements that have none get an empty one.
+                if (element is VisualElement visual && visual.Resources.TryGetValue (key, out value))
                     return true;
 
                 value = null;

@@ -28,18 +28,19 @@ namespace AlveRex.Catalog
             Shell.SetTabBarIsVisible(this, false);
 
             EpisodesCollectionView.Scrolled += OnEpisodesScrolled;
+            SeasonsCollectionView.ItemTemplate = new DataTemplate(new SeasonTemplateScope(this).LoadDataTemplate);
         }
 
         public string SeriesId
         {
-            get => _viewModel.SeriesId;
+            get => _viewModel.SeriesId == 0 ? "" : _viewModel.SeriesId.ToString();
             set
             {
                 // Reload only when the id actually changes, so re-applying the same query does not
                 // start a second load.
-                if (_viewModel.SeriesId != value)
+                if (SeriesId != value)
                 {
-                    _viewModel.SeriesId = value;
+                    _viewModel.SeriesId = int.TryParse(value, out var id) ? id : 0;
                     // A blank or null id still updates the view model but starts no load. The load
                     // is started without awaiting, so the setter returns immediately.
                     if (!string.IsNullOrWhiteSpace(value))

@@ -12,6 +12,7 @@ using Java.Lang;
 using Microsoft.Maui;
 
 using AlertDialog = Android.App.AlertDialog;
+using View = Android.Views.View;
 using Uri = System.Uri;
 using Environment = System.Environment;
 using Task = System.Threading.Tasks.Task;

@@ -1,8 +1,12 @@
 using Android.Content;
 using Android.OS;
+#if ANDROID
 using Android.Telecom;
+#endif
 using AlveRex.Player.Services;
+#if ANDROID
 using AlveRex.Player.Utils;
+#endif
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
@@ -11,7 +15,9 @@ using System.Net.NetworkInformation;
 using System.Net.Http.Json;
 using System.Net.WebSockets;
 using System.Text.Json.Nodes;
+#if ANDROID
 using Java.Security.Cert;
+#endif
 
 namespace AlveRex.Player
 {

@@ -1,6 +1,8 @@
 using Microsoft.Maui.Storage;
+#if ANDROID
 using AlveRex.Shared.Models;
 using AlveRex.Shared.Services;
+#endif
 
 namespace AlveRex.Player;
 

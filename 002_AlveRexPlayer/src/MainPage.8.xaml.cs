@@ -1,7 +1,9 @@
 using AlveRex.Player.Services;
+#if ANDROID
 using AlveRex.Player.Services.Cast;
 using AlveRex.Shared.Models;
 using AlveRex.Player.ViewModels.Player;
+#endif
 using StackLayout = Microsoft.Maui.Controls.StackLayout;
 using Application = Microsoft.Maui.Controls.Application;
 using System.Timers;

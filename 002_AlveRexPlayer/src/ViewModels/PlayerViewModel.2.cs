@@ -4,7 +4,9 @@ using Android.OS;
 using Android.Runtime;
 using AlveRex.Player.Services;
 using AlveRex.Shared.Dtos;
+#if ANDROID
 using AlveRex.Shared.Enums;
+#endif
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using AlveRex.Player.Views;

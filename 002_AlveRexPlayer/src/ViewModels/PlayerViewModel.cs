@@ -5,7 +5,9 @@ using System.Text.Json;
 using AlveRex.Player.Services;
 using AlveRex.Player.Platforms.Android;
 using AlveRex.Shared.Dtos;
+#if ANDROID
 using AlveRex.Shared.Enums;
+#endif
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using static Android.Media.Session.MediaSession;

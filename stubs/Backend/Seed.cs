@@ -1,0 +1,16 @@
+// Stand-in backend: loads the seed JSON files once and hands them to the endpoint maps.
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace AlveRex.Backend;
+
+public sealed class Seed(string dir)
+{
+    public static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web);
+
+    /// <summary>Reads seed/{name}.json as T.</summary>
+    public T Load<T>(string name) =>
+        JsonSerializer.Deserialize<T>(File.ReadAllText(Path.Combine(dir, name + ".json")), Json)!;
+
+    public JsonNode Node(string name) => JsonNode.Parse(File.ReadAllText(Path.Combine(dir, name + ".json")))!;
+}

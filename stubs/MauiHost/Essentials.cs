@@ -1,0 +1,79 @@
+// Stand-ins for the device's Essentials (Preferences, SecureStorage, FileSystem, Launcher,
+// Connectivity, AppInfo), installed the way the platform installs its own.
+using System.Collections.Concurrent;
+using System.Reflection;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+
+namespace AlveRex.MauiHost;
+
+public sealed class MemoryPreferences : IPreferences
+{
+    private readonly ConcurrentDictionary<string, object?> _values = new();
+    private static string K(string key, string? name) => (name ?? "") + "|" + key;
+    public bool ContainsKey(string key, string? sharedName = null) => _values.ContainsKey(K(key, sharedName));
+    public void Remove(string key, string? sharedName = null) => _values.TryRemove(K(key, sharedName), out _);
+    public void Clear(string? sharedName = null)
+    {
+        foreach (var k in _values.Keys.Where(k => k.StartsWith((sharedName ?? "") + "|"))) _values.TryRemove(k, out _);
+    }
+    public void Set<T>(string key, T value, string? sharedName = null) => _values[K(key, sharedName)] = value;
+    public T Get<T>(string key, T defaultValue, string? sharedName = null) =>
+        _values.TryGetValue(K(key, sharedName), out var v) && v is T t ? t : defaultValue;
+}
+
+public sealed class MemorySecureStorage : ISecureStorage
+{
+    private readonly ConcurrentDictionary<string, string> _values = new();
+    public Task<string?> GetAsync(string key) => Task.FromResult(_values.TryGetValue(key, out var v) ? v : null);
+    public Task SetAsync(string key, string value) { _values[key] = value; return Task.CompletedTask; }
+    public bool Remove(string key) => _values.TryRemove(key, out _);
+    public void RemoveAll() => _values.Clear();
+}
+
+public sealed class FolderFileSystem(string root) : IFileSystem
+{
+    public string CacheDirectory { get; } = Directory.CreateDirectory(Path.Combine(root, "cache")).FullName;
+    public string AppDataDirectory { get; } = Directory.CreateDirectory(Path.Combine(root, "data")).FullName;
+    public Task<Stream> OpenAppPackageFileAsync(string filename) => Task.FromResult<Stream>(File.OpenRead(Path.Combine(root, filename)));
+    public Task<bool> AppPackageFileExistsAsync(string filename) => Task.FromResult(File.Exists(Path.Combine(root, filename)));
+}
+
+/// <summary>Opens nothing: records each URI and hands it to whoever plays the other app.</summary>
+public sealed class RecordingLauncher : ILauncher
+{
+    public List<Uri> Opened { get; } = [];
+    public event Action<Uri>? UriOpened;
+    public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
+    public Task<bool> OpenAsync(Uri uri) { Opened.Add(uri); UriOpened?.Invoke(uri); return Task.FromResult(true); }
+    public Task<bool> OpenAsync(OpenFileRequest request) => Task.FromResult(false);
+    public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
+}
+
+public sealed class HostConnectivity : IConnectivity
+{
+    public IEnumerable<ConnectionProfile> ConnectionProfiles => [ConnectionProfile.Ethernet];
+    public NetworkAccess NetworkAccess => NetworkAccess.Internet;
+    public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged { add { } remove { } }
+}
+
+public sealed class HostAppInfo(string packageName, string version, string build) : IAppInfo
+{
+    public string PackageName => packageName;
+    public string Name => packageName;
+    public string VersionString => version;
+    public Version Version => Version.Parse(version);
+    public string BuildString => build;
+    public void ShowSettingsUI() { }
+    public AppTheme RequestedTheme => AppTheme.Dark;
+    public AppPackagingModel PackagingModel => AppPackagingModel.Packaged;
+    public LayoutDirection RequestedLayoutDirection => LayoutDirection.RightToLeft;
+}
+
+public static class Essentials
+{
+    /// <summary>Installs each stand-in through the internal setter the platform itself uses.</summary>
+    public static void Install(object instance, Type facade, string setter) =>
+        facade.GetMethod(setter, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(null, [instance]);
+}

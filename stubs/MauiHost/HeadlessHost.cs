@@ -1,0 +1,85 @@
+// Stand-in for the platform side of a MAUI app on a device: installs the dispatcher and Essentials,
+// opens the app's window with a handler, answers dialogs, and reads what the current page shows.
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Handlers;
+using Microsoft.Maui.Networking;
+using Microsoft.Maui.Storage;
+
+namespace AlveRex.MauiHost;
+
+public static class HeadlessHost
+{
+    public static RecordingLauncher Launcher { get; } = new();
+    private static bool _installed;
+
+    /// <summary>Answers a dialog: (kind "alert"/"prompt"/"sheet", title, message, buttons) -> the button text or entry.</summary>
+    public static Func<string, string?, string?, string[], string?> Answer { get; set; } = (_, _, _, _) => null;
+
+    /// <summary>Dialogs shown so far, one line each.</summary>
+    public static List<string> Dialogs { get; } = [];
+
+    public static void Install(string packageName, string version = "1.0.0", string build = "1")
+    {
+        if (_installed) return;
+        _installed = true;
+        DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
+        var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), packageName + "-" + Environment.ProcessId)).FullName;
+        Essentials.Install(new MemoryPreferences(), typeof(Preferences), "SetDefault");
+        Essentials.Install(new MemorySecureStorage(), typeof(SecureStorage), "SetDefault");
+        Essentials.Install(new FolderFileSystem(root), typeof(FileSystem), "SetCurrent");
+        Essentials.Install(Launcher, typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault");
+        Essentials.Install(new HostConnectivity(), typeof(Connectivity), "SetCurrent");
+        Essentials.Install(new HostAppInfo(packageName, version, build), typeof(AppInfo), "SetCurrent");
+    }
+
+    /// <summary>Resolves the app, creates its window and gives it a handler, as the platform does at start.</summary>
+    public static Window Open(MauiApp app)
+    {
+        var services = new DialogServices(app.Services);
+        var application = (IApplication)app.Services.GetRequiredService<IApplication>();
+        var window = (Window)application.CreateWindow(null);
+        var handler = new HostWindowHandler();
+        handler.SetMauiContext(new MauiContext(services));
+        window.Handler = handler;
+        // The platform subscribes the window's alert manager once its native window exists.
+        var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
+        alerts.GetType().GetMethod("Subscribe", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!.Invoke(alerts, null);
+        return window;
+    }
+
+    private sealed class HostWindowHandler() : ElementHandler<IWindow, object>(ElementHandler.ElementMapper)
+    {
+        protected override object CreatePlatformElement() => new();
+    }
+
+    private static string? Ask(string kind, string? title, string? message, params string?[] buttons)
+    {
+        var shown = buttons.Where(b => !string.IsNullOrEmpty(b)).Select(b => b!).ToArray();
+        Dialogs.Add($"[{kind}] {title} | {message} | {string.Join(" / ", shown)}");
+        Console.WriteLine(Dialogs[^1]);
+        return Answer(kind, title, message, shown);
+    }
+
+    private sealed class DialogServices(IServiceProvider inner) : IServiceProvider, IKeyedServiceProvider
+    {
+        public object? GetService(Type serviceType) => inner.GetService(serviceType);
+        public object GetRequiredKeyedService(Type serviceType, object? serviceKey) =>
+            GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"{serviceType} {serviceKey}");
+
+        public object? GetKeyedService(Type serviceType, object? serviceKey) => serviceKey switch
+        {
+            "Microsoft.Maui.Controls.DisplayAlert" => new Func<Page, AlertArguments, Task<bool>>((_, a) =>
+                Task.FromResult(Ask("alert", a.Title, a.Message, a.Accept, a.Cancel) is { } r && r == a.Accept)),
+            "Microsoft.Maui.Controls.DisplayPrompt" => new Func<Page, PromptArguments, Task<string?>>((_, a) =>
+                Task.FromResult(Ask("prompt", a.Title, a.Message, a.Accept, a.Cancel))),
+            "Microsoft.Maui.Controls.DisplayActionSheet" => new Func<Page, ActionSheetArguments, Task<string?>>((_, a) =>
+                Task.FromResult(Ask("sheet", a.Title, null, [.. a.Buttons, a.Cancel, a.Destruction]))),
+            _ => (inner as IKeyedServiceProvider)?.GetKeyedService(serviceType, serviceKey),
+        };
+    }
+}
