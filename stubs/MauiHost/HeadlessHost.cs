@@ -49,7 +49,28 @@ public static class HeadlessHost
         // The platform subscribes the window's alert manager once its native window exists.
         var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
         alerts.GetType().GetMethod("Subscribe", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!.Invoke(alerts, null);
+        // A page counts as drawn shortly after it is shown, which releases the dialogs it holds back.
+        _renderLoop = new Timer(_ => Render(window), null, 0, 20);
         return window;
+    }
+
+    private static readonly PropertyInfo PlatformEnabled =
+        typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)!;
+
+    private static Timer? _renderLoop;
+    private static readonly FieldInfo Pending = typeof(Page).GetField("_pendingActions", BindingFlags.NonPublic | BindingFlags.Instance)!;
+    private static readonly MethodInfo Flush = typeof(Page).GetMethod("FlushPendingActions", BindingFlags.NonPublic | BindingFlags.Instance)!;
+
+    private static void Render(Window window)
+    {
+        var root = window.Page;
+        var pages = new List<Page?> { root, (root as Shell)?.CurrentPage };
+        if (root != null) pages.AddRange(root.Navigation.ModalStack);
+        foreach (var page in pages.OfType<Page>())
+        {
+            if (!page.IsPlatformEnabled) PlatformEnabled.SetValue(page, true);
+            if (Pending.GetValue(page) is List<Action> { Count: > 0 }) Flush.Invoke(page, [page, EventArgs.Empty]);
+        }
     }
 
     private sealed class HostWindowHandler() : ElementHandler<IWindow, object>(ElementHandler.ElementMapper)
