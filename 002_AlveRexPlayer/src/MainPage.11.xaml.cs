@@ -87,11 +87,17 @@ public partial class MainPage
         await Shell.Current.GoToAsync("//SavedUrlsPage");
     }
 
-    private void OpenReels(string url, string title, string userAgent) =>
-        Dispatcher.Dispatch(() => Shell.Current.GoToAsync("ReelsPage", new Dictionary<string, object>
+    /// <summary>
+    /// The renderer is paused while the web view plays the reels or the embed.
+    /// </summary>
+    private void OpenReels(string url, string title, string userAgent) => Dispatcher.Dispatch(() =>
+    {
+        _viewModel?.Pause();
+        Shell.Current.GoToAsync("ReelsPage", new Dictionary<string, object>
         {
             ["url"] = url,
             ["title"] = title,
             ["userAgent"] = userAgent,
-        }));
+        });
+    });
 }

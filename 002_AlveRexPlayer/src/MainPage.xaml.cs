@@ -134,6 +134,7 @@ public partial class MainPage : ContentPage, IQueryAttributable
     {
         var list = new CollectionView { SelectionMode = SelectionMode.Single };
         list.SetBinding(ItemsView.ItemsSourceProperty, itemsPath);
+        list.SelectionChanged += (_, e) => (list.BindingContext as PlayerViewModel)?.SelectOption(e.CurrentSelection.FirstOrDefault());
         return list;
     }
 

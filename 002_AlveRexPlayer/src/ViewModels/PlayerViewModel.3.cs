@@ -31,6 +31,7 @@ public partial class PlayerViewModel
     private string? _historyKey;
     private string _historyUrl = string.Empty;
     private int _progressTicks;
+    private bool _audioOnlyRequested;
 
     /// <summary>
     /// Sources of the current request in the order they are tried; resolvers rewrite entries in place.
@@ -52,7 +53,7 @@ public partial class PlayerViewModel
     [ObservableProperty]
     private IReadOnlyList<string> qualityOptions = [];
     [ObservableProperty]
-    private string currentQualityLabel = "Auto";
+    private string currentQualityLabel = string.Empty;
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(VolumeIconSource))]
     private double volume = 1.0;
@@ -173,6 +174,7 @@ public partial class PlayerViewModel
                 try { await _adPlayer.ShowPreRollAsync(code, ct); }
                 finally { IsShowingPreRoll = false; }
             }
+            ct.ThrowIfCancellationRequested();
             var start = request.StartPositionSeconds > 0 ? request.StartPositionSeconds : result.Play.StartPositionSeconds;
             _historyKey = $"{request.ContentType}:{request.ContentId}";
             await BeginPlaybackAsync(result.Play with { IsSeekable = request.IsSeekable && result.Play.IsSeekable },
@@ -190,12 +192,14 @@ public partial class PlayerViewModel
         static string? Blank(string? v) => string.IsNullOrWhiteSpace(v) ? null : v;
         var source = new PlaySourceDto(title, url, "auto", new PlaybackProfileDto(Blank(userAgent), Blank(referer), Blank(origin)), null, null, null);
         _historyKey = url;
+        var ct = _sessionCts.Token;
         try
         {
-            await _settingsService.FetchLatestSettingsAsync(_sessionCts.Token);
+            await _settingsService.FetchLatestSettingsAsync(ct);
+            ct.ThrowIfCancellationRequested();
             await BeginPlaybackAsync(new PlayRequestDto(title, true, 0, "Url", 0, [source]), 0, audioOnly, false, null);
         }
-        catch (OperationCanceledException) when (_sessionCts.IsCancellationRequested) { }
+        catch (OperationCanceledException) when (ct.IsCancellationRequested) { }
     }
 
     /// <summary>
@@ -217,10 +221,9 @@ public partial class PlayerViewModel
         _historyKey = null;
         Sources.Clear();
         SourceItems.Clear();
-        QualityOptions = [];
-        CurrentQualityLabel = "Auto";
         PositionSeconds = DurationSeconds = 0;
-        IsAudioOnly = CanDownload = false;
+        IsAudioOnly = CanDownload = _audioOnlyRequested = false;
+        StatusMessage = string.Empty;
         Title = requestTitle;
         if (!_integrityService.IsDeviceCompromised()) return true;
         StatusMessage = "لا يمكن التشغيل على هذا الجهاز";
@@ -242,11 +245,8 @@ public partial class PlayerViewModel
         LogoMaskCustomUrl = string.IsNullOrWhiteSpace(settings.LogoMaskCustomUrl) ? null : settings.LogoMaskCustomUrl;
         IsCatalogBrandingVisible = _catalogBrandingEnabled && _isCatalogSource && branding;
         _ = LoadBannerAsync(_sessionCts.Token);
-        if (audioOnly)
-        {
-            IsAudioOnly = true;
-            if (AudioOnlyDetectedAsync is { } showRadio) await showRadio();
-        }
+        // A request marked audio-only opens the radio page once playback is ready, as detection does.
+        _audioOnlyRequested = audioOnly;
         await RunSourceAsync();
     }
 
@@ -272,9 +272,11 @@ public partial class PlayerViewModel
                 ReelsRequested?.Invoke(reels.StreamUrl, Title, reels.Playback.UserAgent ?? string.Empty);
                 return;
             }
+            QualityOptions = [];
+            CurrentQualityLabel = string.Empty;
             await TryNextSourceAsync(ct);
             if (_currentSourceIndex >= Sources.Count)
-                IsBuffering = IsPlaying = false;
+                IsBuffering = IsPlaying = CanDownload = false;
         }
         catch (OperationCanceledException e) when (e is not TaskCanceledException { InnerException: TimeoutException }) { }
         catch (Exception e) when (!ct.IsCancellationRequested)
@@ -465,6 +467,7 @@ public partial class PlayerViewModel
         if (_currentSourceIndex < Sources.Count) PopulateTrackOptions(Sources[_currentSourceIndex]);
         if (_tokenRequest is { ContentType: "Channel" } live && !_liveViewerReporter.IsRunning)
             _liveViewerReporter.Start(live.ContentType, live.ContentId, live.DeviceId);
+        if (_audioOnlyRequested) OnEngineAudioOnlyDetected();
     }
 
     private void OnEngineBufferingChanged(bool buffering) => IsBuffering = buffering;
@@ -694,7 +697,7 @@ public partial class PlayerViewModel
         if (label == "Auto")
         {
             _autoQualityMode = true;
-            CurrentQualityLabel = _currentPlayingVariant is null ? "Auto" : $"Auto ({_currentPlayingVariant.Label})";
+            if (_currentPlayingVariant is not null) CurrentQualityLabel = $"Auto ({_currentPlayingVariant.Label})";
             return;
         }
         if (_currentVariants.FirstOrDefault(v => v.Label == label) is { } variant)

@@ -1,0 +1,36 @@
+using System.Diagnostics;
+using AlveRex.Shared;
+
+namespace AlveRex.Tests.Support;
+
+/// <summary>Starts the backend replacement (stubs/Backend) once for the whole run, on ApiConstants.BaseUrl.</summary>
+public static class Backend
+{
+    private static readonly Lazy<HttpClient> Started = new(Start);
+
+    /// <summary>A client on the running backend's base address.</summary>
+    public static HttpClient Client => Started.Value;
+
+    private static HttpClient Start()
+    {
+        var config = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Parent!.Name;
+        var root = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(root.FullName, "AlveRex.slnx"))) root = root.Parent!;
+        var dll = Path.Combine(root.FullName, "stubs", "Backend", "bin", config, "net10.0", "AlveRex.Backend.dll");
+        var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\"") { UseShellExecute = false, RedirectStandardOutput = true })!;
+        process.BeginOutputReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => { if (!process.HasExited) process.Kill(true); };
+        var client = new HttpClient { BaseAddress = new Uri(ApiConstants.BaseUrl) };
+        for (var i = 0; i < 200; i++)
+        {
+            try
+            {
+                if (client.GetAsync("api/settings/general").Result.IsSuccessStatusCode) return client;
+            }
+            catch (AggregateException) { }
+            if (process.HasExited) break;
+            Thread.Sleep(100);
+        }
+        throw new InvalidOperationException("The backend replacement did not start: " + dll);
+    }
+}
