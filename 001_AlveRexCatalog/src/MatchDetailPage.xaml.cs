@@ -64,11 +64,11 @@ public partial class MatchDetailPage : ContentPage, IQueryAttributable
         coach.Triggers.Add(CreateHiddenWhenNull(typeof(Label), "SelectedSideLineup.Coach.Name"));
         lineupContent.Add(coach);
 
-        var starting = new CollectionView();
+        var starting = new CollectionView { ItemTemplate = LineupPlayerTemplate };
         starting.SetBinding(ItemsView.ItemsSourceProperty, "SelectedSideLineup.Starting");
         lineupContent.Add(starting);
 
-        var substitutes = new CollectionView();
+        var substitutes = new CollectionView { ItemTemplate = LineupPlayerTemplate };
         substitutes.SetBinding(ItemsView.ItemsSourceProperty, "SelectedSideLineup.Substitutes");
         substitutes.Triggers.Add(CreateHiddenWhenNull(typeof(CollectionView), "SelectedSideLineup.Substitutes"));
         lineupContent.Add(substitutes);

@@ -45,6 +45,8 @@ public partial class MainPage : ContentPage, IQueryAttributable
         fullscreenButton.SetBinding(ImageButton.SourceProperty, nameof(PlayerViewModel.FullscreenIconSource));
 
         var sourceButton = CreateCommandButton(nameof(PlayerViewModel.ToggleSourceMenuCommand));
+        var playPauseButton = CreateCommandButton(nameof(PlayerViewModel.TogglePlayPauseCommand));
+        playPauseButton.SetBinding(ImageButton.SourceProperty, nameof(PlayerViewModel.PlayPauseIconSource));
 
         var toolbar = new HorizontalStackLayout
         {
@@ -53,7 +55,8 @@ public partial class MainPage : ContentPage, IQueryAttributable
             VerticalOptions = LayoutOptions.Start,
             Children =
             {
-                subtitlesBadge, tracksButton, qualityButton, downloadButton, downloadIndicator,
+                playPauseButton, CreateCommandButton(nameof(PlayerViewModel.ToggleVolumePanelCommand)),
+                CreateCommandButton(nameof(PlayerViewModel.ToggleSleepTimerMenuCommand)), subtitlesBadge, tracksButton, qualityButton, downloadButton, downloadIndicator,
                 castButton, orientationButton, pipButton, fullscreenButton, sourceButton
             }
         };
@@ -97,7 +100,7 @@ public partial class MainPage : ContentPage, IQueryAttributable
         var tracksMenu = CreateMenu(nameof(PlayerViewModel.IsTracksMenuVisible),
             new VerticalStackLayout { Spacing = 4, Children = { audioHeader, audioList, textHeader, textList } });
 
-        var qualityMenu = CreateMenu(nameof(PlayerViewModel.IsQualityMenuVisible), new VerticalStackLayout { Spacing = 4 });
+        var qualityMenu = CreateMenu(nameof(PlayerViewModel.IsQualityMenuVisible), CreateList(nameof(PlayerViewModel.QualityOptions)));
 
         return new Grid
         {

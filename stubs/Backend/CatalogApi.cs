@@ -1,4 +1,4 @@
-// Stand-in backend: the catalog's endpoints (screens, categories, movies, series, news, matches,
+// Stand-in backend: the catalog's endpoints (screens, categories, movies, series, news, matches, teams, players,
 // standings, player rankings, search, social streams, reports), the Quran audio API, the shared
 // play-token and watch-progress endpoints, and the media files that the seed's URLs point at.
 // Data: seed/catalog.json and seed/quran.json, where "{base}" stands for ApiConstants.BaseUrl.
@@ -23,12 +23,14 @@ public static class CatalogApi
     record CustomItem(int Id, string Title, string? ImageUrl, string? Subtitle, string? Body, string? ContentType, int? ContentId);
     record Video(int Id, string Title, string ImageUrl, string LeagueLabel, string VideoUrl, int? MatchId);
     record PreRoll(string ContentType, int ContentId, string UnitCode);
+    record Team(int Id, string Name, string? LogoUrl);
     record SectionSeed(int Id, string Type, int Order, bool IsActive, JsonObject Settings);
     record ScreenSeed(int Id, string Key, string Title, List<SectionSeed> Sections);
     record Catalog(List<Category> Categories, List<Channel> Channels, List<MovieDto> Movies, List<SeriesDto> Series,
         List<EpisodeDto> Episodes, List<News> News, List<MatchDto> Matches, List<MatchExtra> MatchDetails,
         List<StandingsGroupDetailDto> Standings, List<PlayerRankingGroupDetailDto> PlayerRankings, List<Social> SocialStreams,
-        List<CustomItem> CustomItems, List<Video> Videos, List<PreRoll> PreRoll, List<ScreenSeed> Screens);
+        List<CustomItem> CustomItems, List<Video> Videos, List<PreRoll> PreRoll, List<ScreenSeed> Screens,
+        List<Team> Teams);
 
     /// <summary>One section item; SectionVmBuilder in the catalog reads exactly these (camelCase) names.</summary>
     record Item(int Id, string Title, string? ImageUrl, string? Subtitle, string Kind, string? ContentType = null, int? ContentId = null,
@@ -177,6 +179,18 @@ public static class CatalogApi
                 lineupTeamA = d?.Lineup?.Home?.Starting ?? [], lineupTeamB = d?.Lineup?.Away?.Starting ?? []
             });
         });
+        // A scorer as the goals know him: name, team of his latest goal, goals scored (own goals left out).
+        app.MapGet("/api/players/{id:int}", (int id) =>
+        {
+            var goals = c.MatchDetails.SelectMany(d => d.Goals.Where(g => g.PlayerId == id).Select(g => (d.MatchId, Goal: g))).ToList();
+            if (goals.Count == 0) return Results.NotFound();
+            var (matchId, last) = goals[^1];
+            var match = c.Matches.FirstOrDefault(m => m.Id == matchId);
+            return Results.Ok(new { id, name = last.PlayerName, teamName = last.Team == "away" ? match?.AwayTeam : match?.HomeTeam,
+                goals = goals.Count(g => !g.Goal.IsOwnGoal) });
+        });
+        // The teams the notification settings' team picker lists.
+        app.MapGet("/api/teams", () => c.Teams);
         app.MapGet("/api/standings/{id:int}", (int id) =>
             c.Standings.FirstOrDefault(g => g.Id == id) is { } g ? Results.Ok(g with { Rows = g.Rows.OrderBy(r => r.Order).ToList() }) : Results.NotFound());
         app.MapGet("/api/player-rankings/{id:int}", (int id) =>

@@ -60,6 +60,7 @@ public static class ThirdPartySites
         ["alooyTvHosts"] = new() { ["/watch/1"] = "<script>var hls = \"{H}/media/alooy.m3u8\";</script>" },
         ["cdnLiveTvHosts"] = new() { ["/api/v1/channels/player/"] = "<script>var o = {src: \"{H}/media/cdnlive.m3u8\"};</script>" },
         ["generalTv"] = new() { ["/live/verify"] = """{"url":"{H}/media/generaltv.m3u8","type":"m3u8","referer":"{H}/"}""" },
+        ["yasirTv"] = new() { ["/api/channel/y1"] = """{"servers":[{"name":"Yasir 1","url":"{H}/media/yasir-1.m3u8"},{"name":"Yasir 2","url":"{H}/media/yasir-2.m3u8"},{"name":"Yasir 3","url":"{H}/media/yasir-3.m3u8"}],"user_agent":"YasirTV/1.0"}""" },
         ["directVideo"] = new() { ["/files/clip.mp4.html"] = "<video controls src='{H}/media/direct.mp4'></video>" },
         ["webPages"] = new()
         {

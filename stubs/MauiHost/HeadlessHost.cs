@@ -40,18 +40,32 @@ public static class HeadlessHost
     /// <summary>Resolves the app, creates its window and gives it a handler, as the platform does at start.</summary>
     public static Window Open(MauiApp app)
     {
-        var services = new DialogServices(app.Services);
         var application = (IApplication)app.Services.GetRequiredService<IApplication>();
         var window = (Window)application.CreateWindow(null);
         var handler = new HostWindowHandler();
-        handler.SetMauiContext(new MauiContext(services));
+        handler.SetMauiContext(new MauiContext(app.Services));
         window.Handler = handler;
-        // The platform subscribes the window's alert manager once its native window exists.
-        var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
-        alerts.GetType().GetMethod("Subscribe", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!.Invoke(alerts, null);
-        // A page counts as drawn shortly after it is shown, which releases the dialogs it holds back.
-        _renderLoop = new Timer(_ => Render(window), null, 0, 20);
+        Attach(window, app.Services);
         return window;
+    }
+
+    /// <summary>
+    /// Does for a window with a handler what the platform's native window does: answers its dialogs, subscribes
+    /// its alert manager again whenever a new root page drops the subscription, marks shown pages as drawn (which
+    /// releases the dialogs they hold back) and creates shell content when it is first shown.
+    /// </summary>
+    public static void Attach(Window window, IServiceProvider services)
+    {
+        window.Handler!.SetMauiContext(new MauiContext(new DialogServices(services)));
+        var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
+        var subscribe = alerts.GetType().GetMethod("Subscribe", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!;
+        var subscription = alerts.GetType().GetProperty("Subscription", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!;
+        _renderLoop = new Timer(_ =>
+        {
+            if (subscription.GetValue(alerts) is null) subscribe.Invoke(alerts, null);
+            Render(window);
+        }, null, 0, 20);
+        Render(window);
     }
 
     private static readonly PropertyInfo PlatformEnabled =
@@ -61,8 +75,16 @@ public static class HeadlessHost
     private static readonly FieldInfo Pending = typeof(Page).GetField("_pendingActions", BindingFlags.NonPublic | BindingFlags.Instance)!;
     private static readonly MethodInfo Flush = typeof(Page).GetMethod("FlushPendingActions", BindingFlags.NonPublic | BindingFlags.Instance)!;
 
-    private static void Render(Window window)
+    /// <summary>One pass of the render loop; also callable to settle at once.</summary>
+    public static void Render(Window window)
     {
+        lock (window) Draw(window);
+    }
+
+    private static void Draw(Window window)
+    {
+        if (window.Page is Shell { CurrentItem.CurrentItem.CurrentItem: IShellContentController { Page: null } content })
+            content.GetOrCreateContent();
         var root = window.Page;
         var pages = new List<Page?> { root, (root as Shell)?.CurrentPage };
         if (root != null) pages.AddRange(root.Navigation.ModalStack);

@@ -13,10 +13,16 @@ public static class Backend
 
     private static HttpClient Start()
     {
-        var config = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Parent!.Name;
-        var root = new DirectoryInfo(AppContext.BaseDirectory);
-        while (!File.Exists(Path.Combine(root.FullName, "AlveRex.slnx"))) root = root.Parent!;
-        var dll = Path.Combine(root.FullName, "stubs", "Backend", "bin", config, "net10.0", "AlveRex.Backend.dll");
+        // With UseArtifactsOutput the backend sits beside the tests (bin/AlveRex.Backend/<config>/), else in its own bin.
+        var output = AppContext.BaseDirectory.TrimEnd('/', '\\');
+        var dll = Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(output))!, "AlveRex.Backend", Path.GetFileName(output), "AlveRex.Backend.dll");
+        if (!File.Exists(dll))
+        {
+            var config = new DirectoryInfo(output).Parent!.Name;
+            var root = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(root.FullName, "AlveRex.slnx"))) root = root.Parent!;
+            dll = Path.Combine(root.FullName, "stubs", "Backend", "bin", config, "net10.0", "AlveRex.Backend.dll");
+        }
         var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\"") { UseShellExecute = false, RedirectStandardOutput = true })!;
         process.BeginOutputReadLine();
         AppDomain.CurrentDomain.ProcessExit += (_, _) => { if (!process.HasExited) process.Kill(true); };

@@ -91,6 +91,7 @@ public partial class SeriesDetailViewModel : ObservableObject
         var series = await _api.GetSeriesByIdAsync(SeriesId);
         if (series == null) return;
 
+        SeriesTitle = series.Title;
         PosterUrl = series.PosterUrl;
         SeriesDescription = series.Description;
         Rating = series.Rating;

@@ -24,6 +24,12 @@ public class MauiAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
         MauiWindow.Created();
     }
 
+    /// <summary>MAUI's back callback: the window's pages take back first; when none does, the activity closes.</summary>
+    public override void OnBackPressed()
+    {
+        if (MauiWindow?.BackButtonClicked() != true) base.OnBackPressed();
+    }
+
     protected internal override void OnResume()
     {
         base.OnResume();
