@@ -19,7 +19,7 @@ HeadlessHost.Answer = (kind, _, _, buttons) => answers.TryDequeue(out var a)
     : kind == "alert" ? buttons.FirstOrDefault() : null;
 HeadlessHost.Launcher.UriOpened += uri => Console.WriteLine($"launch: {uri.OriginalString}");
 var window = HeadlessHost.Open(MauiProgram.CreateMauiApp());
-// As the platform's shell renderer does, the shown section gets its page once the shell navigates.
+// As the platform's shell renderer does, a newly shown shell item gets its page at once.
 window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page) && window.Page is Shell s) Attach(s); };
 for (var i = 0; i < 100 && window.Page is not (Shell or MaintenancePage); i++) Thread.Sleep(50);
 if (window.Page is Shell started) Attach(started);
@@ -60,7 +60,7 @@ void Show()
 void Attach(Shell shell)
 {
     HeadlessHost.Render(window);
-    shell.Navigated += (_, _) => HeadlessHost.Render(window);
+    shell.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Shell.CurrentItem)) HeadlessHost.Render(window); };
 }
 
 string Describe()

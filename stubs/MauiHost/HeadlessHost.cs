@@ -83,7 +83,7 @@ public static class HeadlessHost
 
     private static void Draw(Window window)
     {
-        if (window.Page is Shell { CurrentItem.CurrentItem.CurrentItem: IShellContentController { Page: null } content })
+        if (window.Page is Shell { Parent: not null, CurrentItem.CurrentItem.CurrentItem: IShellContentController { Page: null } content })
             content.GetOrCreateContent();
         var root = window.Page;
         var pages = new List<Page?> { root, (root as Shell)?.CurrentPage };
