@@ -3,7 +3,7 @@
 using AlveRex.Backend;
 
 var builder = WebApplication.CreateBuilder(args);
-builder.WebHost.UseUrls(ThirdPartySites.ListenUrls(Environment.GetEnvironmentVariable("ALVEREX_API_BASE_URL") ?? "http://127.0.0.1:5080"));
+builder.WebHost.UseUrls(ThirdPartySites.ListenUrls(AlveRex.Shared.ApiConstants.BaseUrl.TrimEnd('/')));
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 var seed = new Seed(Path.Combine(AppContext.BaseDirectory, "seed"));

@@ -95,7 +95,7 @@ public static class ThirdPartySites
         var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         foreach (var key in Sites.Keys)
             foreach (var entry in ((settings[key] ?? sites[key])?.GetValue<string>() ?? "").Split([',', ';', ' ', '\n', '\r', '\t'], StringSplitOptions.RemoveEmptyEntries))
-                map[Uri.TryCreate(entry, UriKind.Absolute, out var u) && entry.Contains("://") ? u.Host : entry.Split('/')[0].Split(':')[0]] = key;
+                map[Uri.TryCreate(entry, UriKind.Absolute, out var u) && entry.Contains("://") ? u.Host : entry.Split("://")[^1].Split('/')[0].Split(':')[0]] = key;
         return map;
     }
 
