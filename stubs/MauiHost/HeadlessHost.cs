@@ -60,18 +60,28 @@ public static class HeadlessHost
         var alerts = typeof(Window).GetProperty("AlertManager", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(window)!;
         var subscribe = alerts.GetType().GetMethod("Subscribe", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!;
         var subscription = alerts.GetType().GetProperty("Subscription", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)!;
-        _renderLoop = new Timer(_ =>
+        lock (RenderLoops)
         {
-            if (subscription.GetValue(alerts) is null) subscribe.Invoke(alerts, null);
-            Render(window);
-        }, null, 0, 20);
+            RenderLoops.GetValueOrDefault(window)?.Dispose();
+            RenderLoops[window] = new Timer(_ =>
+            {
+                // Only the running app's windows are on screen.
+                if (window.Parent != Application.Current) return;
+                try
+                {
+                    if (subscription.GetValue(alerts) is null) subscribe.Invoke(alerts, null);
+                    Render(window);
+                }
+                catch (Exception e) { Console.WriteLine($"! render: {e.GetBaseException().Message}"); }
+            }, null, 0, 20);
+        }
         Render(window);
     }
 
     private static readonly PropertyInfo PlatformEnabled =
         typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)!;
 
-    private static Timer? _renderLoop;
+    private static readonly Dictionary<Window, Timer> RenderLoops = [];
     private static readonly FieldInfo Pending = typeof(Page).GetField("_pendingActions", BindingFlags.NonPublic | BindingFlags.Instance)!;
     private static readonly MethodInfo Flush = typeof(Page).GetMethod("FlushPendingActions", BindingFlags.NonPublic | BindingFlags.Instance)!;
 

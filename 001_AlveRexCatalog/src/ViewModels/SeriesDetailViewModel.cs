@@ -152,6 +152,7 @@ public partial class SeriesDetailViewModel : ObservableObject
             ? SelectedSeasonNumber
             : _allSeasons.FirstOrDefault()?.SeasonNumber ?? 0;
 
+        foreach (var pill in Seasons) pill.IsSelected = pill.SeasonNumber == SelectedSeasonNumber;
         ShowSelectedSeason();
         OnPropertyChanged(nameof(HasNoEpisodes));
     }
