@@ -43,10 +43,10 @@ public sealed class FolderFileSystem(string root) : IFileSystem
 /// <summary>Opens nothing: records each URI and hands it to whoever plays the other app.</summary>
 public sealed class RecordingLauncher : ILauncher
 {
-    public List<Uri> Opened { get; } = [];
+    public ConcurrentQueue<Uri> Opened { get; } = new();
     public event Action<Uri>? UriOpened;
     public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
-    public Task<bool> OpenAsync(Uri uri) { Opened.Add(uri); UriOpened?.Invoke(uri); return Task.FromResult(true); }
+    public Task<bool> OpenAsync(Uri uri) { Opened.Enqueue(uri); UriOpened?.Invoke(uri); return Task.FromResult(true); }
     public Task<bool> OpenAsync(OpenFileRequest request) => Task.FromResult(false);
     public Task<bool> TryOpenAsync(Uri uri) => OpenAsync(uri);
 }

@@ -22,7 +22,7 @@ public class CatalogJobTests
     internal static async Task<MainViewModel> HomeAsync()
     {
         var vm = (MainViewModel)(await GoAsync<MainPage>("//home")).BindingContext;
-        await Wait.Until(() => vm.Sections.Count > 0, what: "the home sections");
+        await Wait.Until(() => vm is { IsBusy: false, Sections.Count: > 0 }, what: "the home sections");
         return vm;
     }
 
@@ -75,7 +75,7 @@ public class CatalogJobTests
         field.Text = "News";
         ((IEntry)field).Completed();
         var search = (SearchViewModel)(await PageAsync<SearchPage>()).BindingContext;
-        Assert.Equal("News", search.QueryText);
+        await Wait.Until(() => search.QueryText == "News", what: "the query");
 
         home = await HomeAsync();
         var series = (ProductSectionViewModel)home.Sections.First(s => s.Title == "مسلسلات");
@@ -108,7 +108,7 @@ public class CatalogJobTests
     {
         await Backend.Client.PutAsJsonAsync($"api/progress/Movie/1?deviceId={DeviceIdProvider.Current}", new WatchProgressUpsertDto(30, 5700));
         var vm = (MovieDetailViewModel)(await GoAsync<MovieDetailPage>("MovieDetailPage?id=1")).BindingContext;
-        await Wait.Until(() => vm.Movie != null, what: "the movie");
+        await Wait.Until(() => vm is { Movie: not null, IsBusy: false }, what: "the movie");
         Assert.Equal("2021 · 95 دقيقة · مغامرة، دراما · ⭐ 7.4", vm.Details);
         var link = await LaunchAsync(() => vm.PlayCommand.ExecuteAsync(null));
         Assert.Equal(("Movie", "1", "1", "30", "رحلة الصحراء"), (link["type"], link["id"], link["seekable"], link["start"], link["title"]));

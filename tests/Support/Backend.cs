@@ -23,18 +23,15 @@ public static class Backend
             while (!File.Exists(Path.Combine(root.FullName, "AlveRex.slnx"))) root = root.Parent!;
             dll = Path.Combine(root.FullName, "stubs", "Backend", "bin", config, "net10.0", "AlveRex.Backend.dll");
         }
+        var client = new HttpClient { BaseAddress = new Uri(ApiConstants.BaseUrl) };
+        bool Up() { try { return client.GetAsync("api/settings/general").Result.IsSuccessStatusCode; } catch (AggregateException) { return false; } }
+        if (Up()) throw new InvalidOperationException("A server left from another run answers on " + client.BaseAddress);
         var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\"") { UseShellExecute = false, RedirectStandardOutput = true })!;
         process.BeginOutputReadLine();
         AppDomain.CurrentDomain.ProcessExit += (_, _) => { if (!process.HasExited) process.Kill(true); };
-        var client = new HttpClient { BaseAddress = new Uri(ApiConstants.BaseUrl) };
-        for (var i = 0; i < 200; i++)
+        for (var i = 0; i < 200 && !process.HasExited; i++)
         {
-            try
-            {
-                if (client.GetAsync("api/settings/general").Result.IsSuccessStatusCode) return client;
-            }
-            catch (AggregateException) { }
-            if (process.HasExited) break;
+            if (Up()) return client;
             Thread.Sleep(100);
         }
         throw new InvalidOperationException("The backend replacement did not start: " + dll);
