@@ -19,10 +19,7 @@ HeadlessHost.Answer = (kind, _, _, buttons) => answers.TryDequeue(out var a)
     : kind == "alert" ? buttons.FirstOrDefault() : null;
 HeadlessHost.Launcher.UriOpened += uri => Console.WriteLine($"launch: {uri.OriginalString}");
 var window = HeadlessHost.Open(MauiProgram.CreateMauiApp());
-// As the platform's shell renderer does, a newly shown shell item gets its page at once.
-window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page) && window.Page is Shell s) Attach(s); };
 for (var i = 0; i < 100 && window.Page is not (Shell or MaintenancePage); i++) Thread.Sleep(50);
-if (window.Page is Shell started) Attach(started);
 var targets = new List<Action>();
 Show();
 
@@ -55,12 +52,6 @@ void Show()
     var i = 0;
     do { last = text; Thread.Sleep(400); text = Describe(); } while (text != last && ++i < 15);
     Console.WriteLine(text);
-}
-
-void Attach(Shell shell)
-{
-    HeadlessHost.Render(window);
-    shell.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Shell.CurrentItem)) HeadlessHost.Render(window); };
 }
 
 string Describe()

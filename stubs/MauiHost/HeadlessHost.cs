@@ -75,6 +75,10 @@ public static class HeadlessHost
                 catch (Exception e) { Console.WriteLine($"! render: {e.GetBaseException().Message}"); }
             }, null, 0, 20);
         }
+        // As the platform's shell renderer does, a newly shown shell item gets its page at once.
+        void Hook(Shell shell) => shell.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Shell.CurrentItem)) Render(window); };
+        window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page) && window.Page is Shell s) Hook(s); };
+        if (window.Page is Shell shell) Hook(shell);
         Render(window);
     }
 

@@ -20,12 +20,7 @@ public static class CatalogApp
         HeadlessHost.Install("com.alverex.catalog");
         _ = Backend.Client;
         var app = MauiProgram.CreateMauiApp();
-        var window = HeadlessHost.Open(app);
-        // As the platform's shell renderer does, a newly shown shell item gets its page at once.
-        void Hook(Shell s) => s.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Shell.CurrentItem)) HeadlessHost.Render(window); };
-        window.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(Window.Page) && window.Page is Shell s) Hook(s); };
-        if (window.Page is Shell shell) Hook(shell);
-        return (app, window);
+        return (app, HeadlessHost.Open(app));
     });
 
     public static Window Window => Started.Value.Window;
