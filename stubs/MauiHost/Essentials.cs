@@ -2,34 +2,43 @@
 // Connectivity, AppInfo), installed the way the platform installs its own.
 using System.Collections.Concurrent;
 using System.Reflection;
+using System.Text.Json;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Networking;
 using Microsoft.Maui.Storage;
 
 namespace AlveRex.MauiHost;
 
-public sealed class MemoryPreferences : IPreferences
+/// <summary>A dictionary kept in a JSON file of the app's data folder, written on each change, as a device keeps it between starts.</summary>
+public abstract class FileStore(string file)
 {
-    private readonly ConcurrentDictionary<string, object?> _values = new();
-    private static string K(string key, string? name) => (name ?? "") + "|" + key;
-    public bool ContainsKey(string key, string? sharedName = null) => _values.ContainsKey(K(key, sharedName));
-    public void Remove(string key, string? sharedName = null) => _values.TryRemove(K(key, sharedName), out _);
-    public void Clear(string? sharedName = null)
-    {
-        foreach (var k in _values.Keys.Where(k => k.StartsWith((sharedName ?? "") + "|"))) _values.TryRemove(k, out _);
-    }
-    public void Set<T>(string key, T value, string? sharedName = null) => _values[K(key, sharedName)] = value;
-    public T Get<T>(string key, T defaultValue, string? sharedName = null) =>
-        _values.TryGetValue(K(key, sharedName), out var v) && v is T t ? t : defaultValue;
+    protected readonly ConcurrentDictionary<string, string> Values =
+        File.Exists(file) ? JsonSerializer.Deserialize<ConcurrentDictionary<string, string>>(File.ReadAllText(file))! : new();
+    protected void Save() { lock (Values) File.WriteAllText(file, JsonSerializer.Serialize(Values)); }
 }
 
-public sealed class MemorySecureStorage : ISecureStorage
+/// <summary>Preferences, each value kept as its JSON.</summary>
+public sealed class FilePreferences(string file) : FileStore(file), IPreferences
 {
-    private readonly ConcurrentDictionary<string, string> _values = new();
-    public Task<string?> GetAsync(string key) => Task.FromResult(_values.TryGetValue(key, out var v) ? v : null);
-    public Task SetAsync(string key, string value) { _values[key] = value; return Task.CompletedTask; }
-    public bool Remove(string key) => _values.TryRemove(key, out _);
-    public void RemoveAll() => _values.Clear();
+    private static string K(string key, string? name) => (name ?? "") + "|" + key;
+    public bool ContainsKey(string key, string? sharedName = null) => Values.ContainsKey(K(key, sharedName));
+    public void Remove(string key, string? sharedName = null) { Values.TryRemove(K(key, sharedName), out _); Save(); }
+    public void Clear(string? sharedName = null)
+    {
+        foreach (var k in Values.Keys.Where(k => k.StartsWith((sharedName ?? "") + "|"))) Values.TryRemove(k, out _);
+        Save();
+    }
+    public void Set<T>(string key, T value, string? sharedName = null) { Values[K(key, sharedName)] = JsonSerializer.Serialize(value); Save(); }
+    public T Get<T>(string key, T defaultValue, string? sharedName = null) =>
+        Values.TryGetValue(K(key, sharedName), out var v) ? JsonSerializer.Deserialize<T>(v)! : defaultValue;
+}
+
+public sealed class FileSecureStorage(string file) : FileStore(file), ISecureStorage
+{
+    public Task<string?> GetAsync(string key) => Task.FromResult(Values.TryGetValue(key, out var v) ? v : null);
+    public Task SetAsync(string key, string value) { Values[key] = value; Save(); return Task.CompletedTask; }
+    public bool Remove(string key) { var removed = Values.TryRemove(key, out _); Save(); return removed; }
+    public void RemoveAll() { Values.Clear(); Save(); }
 }
 
 public sealed class FolderFileSystem(string root) : IFileSystem

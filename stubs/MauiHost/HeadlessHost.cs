@@ -28,9 +28,11 @@ public static class HeadlessHost
         if (_installed) return;
         _installed = true;
         DispatcherProvider.SetCurrent(new InlineDispatcherProvider());
-        var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), packageName + "-" + Environment.ProcessId)).FullName;
-        Essentials.Install(new MemoryPreferences(), typeof(Preferences), "SetDefault");
-        Essentials.Install(new MemorySecureStorage(), typeof(SecureStorage), "SetDefault");
+        // One data folder per app, kept between starts; ALVEREX_DATA_DIR puts the apps' folders elsewhere.
+        var root = Directory.CreateDirectory(Path.Combine(Environment.GetEnvironmentVariable("ALVEREX_DATA_DIR")
+            ?? Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), packageName)).FullName;
+        Essentials.Install(new FilePreferences(Path.Combine(root, "preferences.json")), typeof(Preferences), "SetDefault");
+        Essentials.Install(new FileSecureStorage(Path.Combine(root, "secure-storage.json")), typeof(SecureStorage), "SetDefault");
         Essentials.Install(new FolderFileSystem(root), typeof(FileSystem), "SetCurrent");
         Essentials.Install(Launcher, typeof(Microsoft.Maui.ApplicationModel.Launcher), "SetDefault");
         Essentials.Install(new HostConnectivity(), typeof(Connectivity), "SetCurrent");

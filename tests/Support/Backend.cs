@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using AlveRex.Shared;
 
 namespace AlveRex.Tests.Support;
@@ -7,6 +8,11 @@ namespace AlveRex.Tests.Support;
 public static class Backend
 {
     private static readonly Lazy<HttpClient> Started = new(Start);
+
+    /// <summary>Each run keeps the apps' data (HeadlessHost's ALVEREX_DATA_DIR) in a fresh folder of its own.</summary>
+    [ModuleInitializer]
+    internal static void FreshDataFolder() =>
+        Environment.SetEnvironmentVariable("ALVEREX_DATA_DIR", Directory.CreateTempSubdirectory("alverex-tests-").FullName);
 
     /// <summary>A client on the running backend's base address.</summary>
     public static HttpClient Client => Started.Value;
