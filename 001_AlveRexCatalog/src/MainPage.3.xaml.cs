@@ -5,19 +5,23 @@ namespace AlveRex.Catalog;
 
 public partial class MainPage : ContentPage
 {
-    /// <summary>
-    /// Keeps a product row's CurrentIndex on its first visible card and, once per row, lets the
-    /// row's previous/next commands scroll it.
-    /// </summary>
+    /// <summary>Keeps a product row's CurrentIndex on its first visible card.</summary>
     private void CollectionView_Scrolled(object? sender, ItemsViewScrolledEventArgs e)
     {
-        if (sender is not CollectionView list || list.BindingContext is not ProductSectionViewModel section) return;
-        section.CurrentIndex = e.FirstVisibleItemIndex;
-        if (_scrollHooked.Add(section))
-            section.ScrollRequested += (_, index) => list.ScrollTo(index, position: ScrollToPosition.Start);
+        if (sender is CollectionView { BindingContext: ProductSectionViewModel section }) section.CurrentIndex = e.FirstVisibleItemIndex;
     }
 
-    private readonly HashSet<ProductSectionViewModel> _scrollHooked = new();
+    /// <summary>Lets a product row's previous/next commands scroll the list that shows the row, while it shows it.</summary>
+    private void CollectionView_BindingContextChanged(object? sender, EventArgs e)
+    {
+        if (sender is not CollectionView { BindingContext: ProductSectionViewModel section } list) return;
+        void Scroll(object? _, int index)
+        {
+            if (list.BindingContext == section) list.ScrollTo(index, position: ScrollToPosition.Start);
+            else section.ScrollRequested -= Scroll;
+        }
+        section.ScrollRequested += Scroll;
+    }
 
     private async void SearchResult_Tapped(object? sender, EventArgs e) => await Shell.Current.GoToAsync("//search");
 

@@ -22,12 +22,43 @@ public partial class MatchDetailPage : ContentPage, IQueryAttributable
         return new HorizontalStackLayout { Children = { numberLbl, nameLbl, positionLbl } };
     });
 
+    /// <summary>A row of the events tab: minute, type, player and second player.</summary>
+    static readonly DataTemplate EventTemplate = new(() =>
+    {
+        var minuteLbl = new Label();
+        minuteLbl.SetBinding(Label.TextProperty, static (MatchEventDto e) => e.Minute);
+
+        var typeLbl = new Label();
+        typeLbl.SetBinding(Label.TextProperty, static (MatchEventDto e) => e.Type);
+
+        var playerLbl = new Label();
+        playerLbl.SetBinding(Label.TextProperty, static (MatchEventDto e) => e.Player);
+
+        var player2Lbl = new Label();
+        player2Lbl.SetBinding(Label.TextProperty, static (MatchEventDto e) => e.Player2);
+
+        return new HorizontalStackLayout { Children = { minuteLbl, typeLbl, playerLbl, player2Lbl } };
+    });
+
+    /// <summary>A row of the info tab: key and value.</summary>
+    static readonly DataTemplate InfoTemplate = new(() =>
+    {
+        var keyLbl = new Label();
+        keyLbl.SetBinding(Label.TextProperty, static (KeyValuePair<string, string> i) => i.Key);
+
+        var valueLbl = new Label();
+        valueLbl.SetBinding(Label.TextProperty, static (KeyValuePair<string, string> i) => i.Value);
+
+        return new HorizontalStackLayout { Children = { keyLbl, valueLbl } };
+    });
+
     int _matchId;
     public int MatchId { get => _matchId; set => _matchId = value; }
 
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        _clockTimer.Start();
 
         var svc = MauiProgram.Services.GetRequiredService<IMatchDetailsService>();
         // Runs on every appearance, so returning from a player page reloads the match.

@@ -11,6 +11,18 @@ public partial class MatchDetailPage : ContentPage, IQueryAttributable
         InitializeComponent();
         BindingContext = _viewModel = MauiProgram.Services.GetRequiredService<MatchDetailViewModel>();
         DetailSectionsHost.Content = BuildDetailSections();
+        _clockTimer = Dispatcher.CreateTimer();
+        _clockTimer.Interval = TimeSpan.FromSeconds(1);
+        _clockTimer.Tick += (_, _) => _viewModel.Clock?.Tick();
+    }
+
+    /// <summary>Ticks the live clock once a second while the page shows.</summary>
+    private readonly IDispatcherTimer _clockTimer;
+
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        _clockTimer.Stop();
     }
 
     /// <summary>
@@ -78,7 +90,7 @@ public partial class MatchDetailPage : ContentPage, IQueryAttributable
         var eventsSection = new VerticalStackLayout();
         eventsSection.SetBinding(IsVisibleProperty, nameof(MatchDetailViewModel.IsEventsTab));
 
-        var events = new CollectionView();
+        var events = new CollectionView { ItemTemplate = EventTemplate };
         events.SetBinding(ItemsView.ItemsSourceProperty, "Details.Events");
         events.Triggers.Add(CreateHiddenWhenNull(typeof(CollectionView), "Details.Events"));
         eventsSection.Add(events);
@@ -86,7 +98,7 @@ public partial class MatchDetailPage : ContentPage, IQueryAttributable
         var infoSection = new VerticalStackLayout();
         infoSection.SetBinding(IsVisibleProperty, nameof(MatchDetailViewModel.IsInfoTab));
 
-        var info = new CollectionView();
+        var info = new CollectionView { ItemTemplate = InfoTemplate };
         info.SetBinding(ItemsView.ItemsSourceProperty, "Details.Info");
         infoSection.Add(info);
 

@@ -75,7 +75,7 @@ void Walk(Element e, List<string> lines, List<string>? texts, string indent)
     switch (e)
     {
         case Label l when !string.IsNullOrWhiteSpace(l.Text ?? l.FormattedText?.ToString()): Add(mark + (l.Text ?? l.FormattedText!.ToString())); return;
-        case Button b when !string.IsNullOrWhiteSpace(b.Text): Add(Mark(() => ((IButton)b).Clicked()) + $"[{b.Text}]"); return;
+        case Button b when (!string.IsNullOrWhiteSpace(b.Text) ? b.Text : (b.ImageSource as FontImageSource)?.Glyph ?? b.ImageSource?.ToString()) is { } text: Add(Mark(() => ((IButton)b).Clicked()) + $"[{text}]"); return;
         case Switch s: Add(Mark(() => s.IsToggled = !s.IsToggled) + (s.IsToggled ? "{on}" : "{off}")); return;
         case Picker p: Add(Mark(() => p.SelectedIndex = (p.SelectedIndex + 1) % p.Items.Count) + $"{{{p.SelectedItem}}}"); return;
         case InputView i: if (!string.IsNullOrWhiteSpace(i.Text)) Add($"<{i.Text}>"); return;

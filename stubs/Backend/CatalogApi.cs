@@ -48,6 +48,9 @@ public static class CatalogApi
     {
         string Based(string name) => seed.Node(name).ToJsonString().Replace("{base}", ApiConstants.BaseUrl);
         var c = JsonSerializer.Deserialize<Catalog>(Based("catalog"), Seed.Json)!;
+        // A live match without a sync time is served as synced now, when the backend starts, as a server that syncs its clock would.
+        for (var i = 0; i < c.Matches.Count; i++)
+            if (c.Matches[i] is { LiveMinuteBase: not null, LiveSyncedAt: null } live) c.Matches[i] = live with { LiveSyncedAt = DateTime.UtcNow };
         var quran = JsonNode.Parse(Based("quran"))!;
         var progress = new ConcurrentDictionary<(string Device, string Type, int Id), WatchProgressDto>();
         var tokens = new ConcurrentDictionary<string, IssuedToken>();
@@ -162,6 +165,7 @@ public static class CatalogApi
 
         // ── Matches, standings, player rankings
         app.MapGet("/api/matches", () => c.Matches.OrderBy(m => m.MatchDateTime));
+        app.MapGet("/api/matches/{id:int}", (int id) => c.Matches.FirstOrDefault(m => m.Id == id) is { } m ? Results.Ok(m) : Results.NotFound());
         app.MapGet("/api/matches/{id:int}/details", (int id) =>
             c.MatchDetails.FirstOrDefault(d => d.MatchId == id) is { } d
                 ? Results.Ok(new MatchDetailsResponseDto(d.MatchId, d.Lineup, d.Details, d.SyncedAt)) : Results.NotFound());

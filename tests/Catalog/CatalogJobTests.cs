@@ -36,6 +36,12 @@ public class CatalogJobTests
 
     internal static string Text(Page page) => string.Join("\n", PageText.Describe(page));
 
+    /// <summary>A view's platform side, on which a list takes its scroll requests.</summary>
+    private sealed class Screen() : Microsoft.Maui.Handlers.ViewHandler<IView, object>(Microsoft.Maui.Handlers.ViewHandler.ViewMapper)
+    {
+        protected override object CreatePlatformView() => new();
+    }
+
     [Fact]
     public async Task C1_MaintenanceWallShowsServerMessageAndRetryOpensShell()
     {
@@ -64,8 +70,13 @@ public class CatalogJobTests
         var home = await HomeAsync();
         var channels = Assert.IsType<ProductSectionViewModel>(home.Sections.First(s => s.Title == "القنوات المباشرة"));
         Assert.IsType<OtherProductSectionViewModel>(home.Sections.First(s => s.Title == "ملخصات"));
+        var rows = Find<CollectionView>((Page)CatalogApp.Shell.CurrentPage)!;
+        var row = (View)((DataTemplateSelector)rows.ItemTemplate).SelectTemplate(channels, rows).CreateContent();
+        row.BindingContext = channels;
         var scrolled = new List<int>();
-        channels.ScrollRequested += (_, i) => scrolled.Add(i);
+        var list = Find<CollectionView>(row)!;
+        list.Handler = new Screen();
+        list.ScrollToRequested += (_, e) => scrolled.Add(e.Index);
         channels.ScrollToNextCommand.Execute(null);
         channels.ScrollToPreviousCommand.Execute(null);
         channels.ScrollToPreviousCommand.Execute(null);
@@ -172,6 +183,7 @@ public class CatalogJobTests
         var detail = (NewsDetailViewModel)(await PageAsync<NewsDetailPage>()).BindingContext;
         await Wait.Until(() => detail.Item?.Body == "أعلن النادي التعاقد مع مهاجم جديد لمدة ثلاث سنوات.", what: "the body");
         Assert.Equal("صفقة جديدة للنادي", detail.DisplayTitle);
+        Assert.Equal("x", (await GoAsync<NewsDetailPage>("NewsDetailPage?id=0&title=x")).Title);
         var missing = (NewsDetailViewModel)(await GoAsync<NewsDetailPage>("NewsDetailPage?id=99&title=" + Uri.EscapeDataString("خبر"))).BindingContext;
         await Wait.Until(() => !missing.IsBusy && missing.DisplayTitle == "خبر", what: "the fallback title");
     }
@@ -222,9 +234,11 @@ public class CatalogJobTests
     }
 
     [Fact]
-    public async Task C15_MatchDetailShowsScoreLineupsTabsAndOpensAScorer()
+    public async Task C15_MatchCardOpensDetailWithScoreLineupsTabsClockAndAScorer()
     {
-        var page = (await GoAsync<MatchDetailPage>("MatchDetailPage?id=1"));
+        var home = await HomeAsync();
+        await home.ItemTappedCommand.ExecuteAsync(((ProductSectionViewModel)home.Sections.First(s => s.Title == "المباريات")).Products[0]);
+        var page = await PageAsync<MatchDetailPage>();
         var vm = (MatchDetailViewModel)page.BindingContext;
         await Wait.Until(() => page.FindByName<Label>("ScoreLbl").Text == "2 - 1" && vm.SelectedSideLineup != null, what: "the match");
         Assert.Contains("استاد القاهرة", Text(page));
@@ -233,10 +247,16 @@ public class CatalogJobTests
         Assert.Equal(("الزمالك", "4-2-3-1"), (vm.SelectedSideTeamName, vm.SelectedSideLineup!.Formation));
         vm.SelectTabCommand.Execute("Events");
         Assert.True(vm.IsEventsTab && !vm.IsLineupTab);
+        Assert.Contains("40 · yellow · عمر جابر", Text(page));
         var goals = page.FindByName<CollectionView>("GoalsCollection");
         goals.SelectedItem = ((IEnumerable<MatchGoalDto>)goals.ItemsSource).First(g => g.PlayerId == 21);
         var scorer = (PlayerDetailViewModel)(await PageAsync<PlayerDetailPage>()).BindingContext;
         await Wait.Until(() => scorer.Player?.Name == "أحمد سيد", what: "the scorer");
+
+        var live = (MatchDetailViewModel)(await GoAsync<MatchDetailPage>("MatchDetailPage?id=2")).BindingContext;
+        var clock = await Wait.Until(() => live.Clock, what: "the clock");
+        Assert.Equal(("1H", 35), (clock.PeriodText, clock.MinuteBase));
+        Assert.Matches(@"^\d\d:\d\d$", clock.ClockText);
     }
 
     [Fact]

@@ -7,7 +7,7 @@ namespace AlveRex.Catalog.ViewModels;
 
 /// <summary>
 /// The match detail page's tabs: lineups (home or away side), events and info, from the match's
-/// MatchDetailsResponseDto; Match holds the two team names.
+/// MatchDetailsResponseDto; Match holds the two team names, Clock the match's live clock.
 /// </summary>
 public partial class MatchDetailViewModel : ObservableObject
 {
@@ -17,6 +17,7 @@ public partial class MatchDetailViewModel : ObservableObject
 
     [ObservableProperty] private MatchSidesVm? match;
     [ObservableProperty] private MatchEventsDto? details;
+    [ObservableProperty] private LiveMatchClock? clock;
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(IsLineupTab), nameof(IsEventsTab), nameof(IsInfoTab))]
@@ -47,6 +48,8 @@ public partial class MatchDetailViewModel : ObservableObject
     {
         var match = await _matches.GetDetailsAsync(matchId);
         if (match != null) Match = new MatchSidesVm(match.TeamNameA, match.TeamNameB);
+        if (await _api.GetMatchAsync(matchId) is { } live)
+            Clock = new LiveMatchClock(live.LiveMinuteBase, live.LivePeriod, live.LiveSyncedAt?.ToLocalTime());
         var response = await _api.GetMatchDetailsAsync(matchId);
         // No details from the server leaves the tabs as they were.
         if (response == null) return;

@@ -14,7 +14,9 @@ public partial class NewsDetailViewModel : ObservableObject
     [ObservableProperty] private int newsId;
     [ObservableProperty] private NewsDetailDto? item;
     [ObservableProperty] private bool isBusy;
-    [ObservableProperty] private string? fallbackTitle = "";
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(DisplayTitle))]
+    private string? fallbackTitle = "";
 
     public NewsDetailViewModel(ApiService api)
     {

@@ -212,6 +212,10 @@ public partial class SectionItemsViewModel : ObservableObject
         {
             await Shell.Current.GoToAsync($"{"PlayerRankingPage"}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
         }
+        else if (item.Kind == "Match")
+        {
+            await Shell.Current.GoToAsync($"{"MatchDetailPage"}?id={item.Id}");
+        }
         else if (item.HasBody)
         {
             _customItemNavigation.Pending = item;
