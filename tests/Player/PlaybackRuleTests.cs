@@ -72,6 +72,18 @@ public class PlaybackRuleTests
     }
 
     [Fact]
+    public async Task StartingAnotherItemKeepsTheFirstItemsLocalHistoryEntry()
+    {
+        using var run = new PlayerRun(PlayerApp.ViewModel());
+        await run.Vm.StartAsync(new TokenPlayRequestDto("1", await PlayerApp.TokenAsync("Episode", 1, "dev-switch"), true, 3, "Episode", 1, "dev-switch"));
+        await run.UntilReadyAsync();
+        var first = run.Vm.Title;
+        await run.Vm.StartAsync(new TokenPlayRequestDto("2", await PlayerApp.TokenAsync("Episode", 2, "dev-switch"), true, 0, "Episode", 2, "dev-switch"));
+        var history = PlayerApp.Services.GetRequiredService<LocalWatchHistoryService>();
+        Assert.Equal(first, (await Wait.Until(() => history.GetAsync("Episode:1").Result, what: "the first item's entry")).Title);
+    }
+
+    [Fact]
     public async Task YasirAlternatesAreInsertedRightAfterTheCurrentSource()
     {
         var yasir = new YasirTvStreamResolver(new HttpClient(new ToLocalSite("127.0.0.57")));

@@ -214,7 +214,7 @@ public partial class PlayerViewModel
         _request = null;
         _tokenRequest = null;
         _isCatalogSource = false;
-        _currentSourceIndex = 0;
+        _currentSourceIndex = _progressTicks = 0;
         _startPositionSeconds = 0;
         _fallbackPositionMs = 0;
         _lastEngineErrorDetail = null;
@@ -526,13 +526,14 @@ public partial class PlayerViewModel
 
     private async Task ReportProgressAsync()
     {
-        var (position, duration) = ((int)PositionSeconds, (int)DurationSeconds);
-        if (_historyKey is null || position <= 0) return;
+        // Read before the server report: a new request resets them meanwhile.
+        var (position, duration, key, title, url) = ((int)PositionSeconds, (int)DurationSeconds, _historyKey, Title, _historyUrl);
+        if (key is null || position <= 0) return;
         try
         {
             if (_tokenRequest is { } t && !IsLive)
                 await _progressReporter.ReportAsync(t.ContentType, t.ContentId, t.DeviceId, position, duration);
-            await _localWatchHistory.RecordAsync(_historyKey, Title, _historyUrl, position, duration);
+            await _localWatchHistory.RecordAsync(key, title, url, position, duration);
         }
         catch (Exception e) when (e is IOException or HttpRequestException or OperationCanceledException)
         {
