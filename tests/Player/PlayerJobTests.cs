@@ -115,6 +115,7 @@ public class PlayerJobTests
         Assert.True(vm.IsSourceMenuVisible && vm.IsAnyPopupOpen);
         vm.ToggleLockCommand.Execute(null);
         Assert.False(vm.ShowSeekOverlay);
+        Assert.True(vm.IsFullscreen);
     }
 
     [Fact]

@@ -285,10 +285,11 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
     private bool isDownloadMenuVisible;
     [ObservableProperty]
     private bool isDownloading;
+    // The player page opens in immersive mode (MainActivity.EnterPlayerMode).
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(FullscreenGlyph))]
     [NotifyPropertyChangedFor(nameof(FullscreenIconSource))]
-    private bool isFullscreen;
+    private bool isFullscreen = true;
     // Orientation the Activity is currently locked to.
     [ObservableProperty]
     private bool isLandscapeOrientation;
