@@ -116,6 +116,12 @@ public class PlayerJobTests
         vm.ToggleLockCommand.Execute(null);
         Assert.False(vm.ShowSeekOverlay);
         Assert.True(vm.IsFullscreen);
+        // Behind the check: the source's subtitles.
+        using var run = await PlayerRun.CatalogAsync([PlayerRun.Source(Base + "media/vod/master.m3u8") with { SubtitleUrl = Base + "media/vod/s.vtt" }]);
+        await run.UntilReadyAsync();
+        Assert.Equal(Base + "media/vod/s.vtt", run.Renderer.CurrentMediaItem!.SubtitleConfigurations.Single().Uri.ToString());
+        run.Vm.SelectOption(run.Vm.TextOptions[0]);
+        Assert.Empty(run.Renderer.CurrentMediaItem!.SubtitleConfigurations);
     }
 
     [Fact]

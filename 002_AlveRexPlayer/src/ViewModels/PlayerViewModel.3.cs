@@ -221,8 +221,10 @@ public partial class PlayerViewModel
         _historyKey = null;
         Sources.Clear();
         SourceItems.Clear();
+        AudioOptions.Clear();
+        TextOptions.Clear();
         PositionSeconds = DurationSeconds = 0;
-        IsAudioOnly = CanDownload = _audioOnlyRequested = false;
+        IsAudioOnly = CanDownload = HasSubtitles = _audioOnlyRequested = false;
         StatusMessage = string.Empty;
         Title = requestTitle;
         if (!_integrityService.IsDeviceCompromised()) return true;

@@ -73,8 +73,12 @@ public sealed class ExoPlayerEngine : IDisposable, IPlayerListener
             "mp4" => MimeTypes.VideoMp4,
             _ => null
         };
-        var mediaSource = new DefaultMediaSourceFactory(http)
-            .CreateMediaSource(new MediaItem.Builder().SetUri(source.StreamUrl).SetMimeType(mimeType).Build());
+        // The source's subtitle file goes with the media item, shown unless the user turns it off.
+        MediaItem.SubtitleConfiguration[] subtitles = string.IsNullOrWhiteSpace(source.SubtitleUrl) ? [] :
+            [new MediaItem.SubtitleConfiguration.Builder(global::Android.Net.Uri.Parse(source.SubtitleUrl))
+                .SetMimeType(MimeTypes.TextVtt).SetSelectionFlags(C.SelectionFlagDefault).Build()];
+        var mediaSource = new DefaultMediaSourceFactory(http).CreateMediaSource(new MediaItem.Builder()
+            .SetUri(source.StreamUrl).SetMimeType(mimeType).SetSubtitleConfigurations(subtitles).Build());
 
         _player.Stop();
         if (isLive) _player.SetMediaSource(mediaSource);
