@@ -93,7 +93,7 @@ void Show()
     if (StandInExoPlayer.LastCreated is { CurrentMediaItem: { } item } p)
         Console.WriteLine($"  renderer: {item.Uri} mime={item.MimeType} start={(p.RequestedStartPositionMs < -1 ? "live" : p.RequestedStartPositionMs + "ms")} " +
             $"state={p.PlaybackState} playing={p.IsPlaying} volume={p.Volume} type={p.ContentType} headers=[{string.Join("; ", p.RequestHeaders.Select(h => $"{h.Key}: {h.Value}"))}]" +
-            $" subtitles=[{string.Join(" ", item.SubtitleConfigurations.Select(c => c.Uri))}]" +
+            $" subtitles=[{string.Join(" ", item.SubtitleConfigurations.Select(c => c.Uri))}] audioLanguage=[{string.Join(" ", p.TrackSelectionParameters.PreferredAudioLanguages)}]" +
             (p.PlayerError is { } e ? $" error={e.ErrorCodeName}: {e.Message}" : ""));
     Console.WriteLine($"  activity: orientation={activity.RequestedOrientation} keepScreenOn={activity.Window!.Flags.HasFlag(WindowManagerFlags.KeepScreenOn)} " +
         $"pip={activity.IsInPictureInPictureMode} finishing={activity.IsFinishing} dialog={(AlertDialog.LastShown is { IsShowing: true } d ? d.Title : "-")}");

@@ -265,13 +265,18 @@ public static class CatalogApi
             return Results.NoContent();
         });
 
-        // ── Media the seed points at: HLS playlists and segments, mp4, mp3, vtt, png. "gone/..." is a dead link.
+        // ── Media the seed points at: HLS playlists ("master": two audio renditions) and segments, mp4, mp3, vtt, png.
+        // "gone/..." is a dead link.
         app.MapGet("/media/{**path}", (string path) =>
         {
             if (path.StartsWith("gone/")) return Results.NotFound();
             var name = Path.GetFileNameWithoutExtension(path);
             return Path.GetExtension(path) switch
             {
+                ".m3u8" when name == "master" => Results.Text("#EXTM3U\n" +
+                    "#EXT-X-MEDIA:TYPE=AUDIO,GROUP-ID=\"aud\",LANGUAGE=\"ar\",NAME=\"العربية\",DEFAULT=YES,URI=\"master-ar.m3u8\"\n" +
+                    "#EXT-X-MEDIA:TYPE=AUDIO,GROUP-ID=\"aud\",LANGUAGE=\"en\",NAME=\"English\",URI=\"master-en.m3u8\"\n" +
+                    "#EXT-X-STREAM-INF:BANDWIDTH=800000,AUDIO=\"aud\"\nmaster-video.m3u8\n", "application/vnd.apple.mpegurl"),
                 ".m3u8" => Results.Text("#EXTM3U\n#EXT-X-VERSION:3\n#EXT-X-TARGETDURATION:4\n#EXT-X-MEDIA-SEQUENCE:0\n" +
                     $"#EXTINF:4.0,\n{name}-0.ts\n#EXTINF:4.0,\n{name}-1.ts\n" + (path.StartsWith("live/") ? "" : "#EXT-X-ENDLIST\n"),
                     "application/vnd.apple.mpegurl"),

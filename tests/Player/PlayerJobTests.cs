@@ -116,10 +116,13 @@ public class PlayerJobTests
         vm.ToggleLockCommand.Execute(null);
         Assert.False(vm.ShowSeekOverlay);
         Assert.True(vm.IsFullscreen);
-        // Behind the check: the source's subtitles.
+        // Behind the check: the source's subtitles, the master playlist's audio tracks.
         using var run = await PlayerRun.CatalogAsync([PlayerRun.Source(Base + "media/vod/master.m3u8") with { SubtitleUrl = Base + "media/vod/s.vtt" }]);
         await run.UntilReadyAsync();
         Assert.Equal(Base + "media/vod/s.vtt", run.Renderer.CurrentMediaItem!.SubtitleConfigurations.Single().Uri.ToString());
+        Assert.Equal(["العربية (ar)", "English (en)"], run.Vm.AudioOptions.Select(o => o.DisplayLabel));
+        run.Vm.SelectOption(run.Vm.AudioOptions[1]);
+        Assert.Equal(["en"], run.Renderer.TrackSelectionParameters.PreferredAudioLanguages);
         run.Vm.SelectOption(run.Vm.TextOptions[0]);
         Assert.Empty(run.Renderer.CurrentMediaItem!.SubtitleConfigurations);
     }

@@ -130,6 +130,7 @@ public partial class PlayerViewModel
         engine.BufferingChanged += OnEngineBufferingChanged;
         engine.IsPlayingChanged += OnEngineIsPlayingChanged;
         engine.AudioOnlyDetected += OnEngineAudioOnlyDetected;
+        engine.AudioTracksChanged += OnEngineAudioTracksChanged;
         engine.Ended += OnEngineEnded;
         ApplyVolume();
     }
@@ -142,6 +143,7 @@ public partial class PlayerViewModel
         engine.BufferingChanged -= OnEngineBufferingChanged;
         engine.IsPlayingChanged -= OnEngineIsPlayingChanged;
         engine.AudioOnlyDetected -= OnEngineAudioOnlyDetected;
+        engine.AudioTracksChanged -= OnEngineAudioTracksChanged;
         engine.Ended -= OnEngineEnded;
         _engine = null;
     }
@@ -474,6 +476,12 @@ public partial class PlayerViewModel
 
     private void OnEngineBufferingChanged(bool buffering) => IsBuffering = buffering;
 
+    private void OnEngineAudioTracksChanged(IReadOnlyList<(string? Label, string? Language)> tracks)
+    {
+        AudioOptions.Clear();
+        foreach (var (label, language) in tracks) AudioOptions.Add(new TrackOption("audio", label ?? "صوت", language));
+    }
+
     private void OnEngineIsPlayingChanged(bool playing)
     {
         IsPlaying = playing;
@@ -722,7 +730,7 @@ public partial class PlayerViewModel
 
     /// <summary>
     /// Subtitles on or off: the source is played again from the same position with or without its
-    /// subtitle file.
+    /// subtitle file. An audio track makes the renderer prefer its language.
     /// </summary>
     [RelayCommand]
     private void SelectTrack(TrackOption option)
@@ -730,6 +738,7 @@ public partial class PlayerViewModel
         CloseAllPopups();
         var list = option.Kind == "text" ? TextOptions : AudioOptions;
         foreach (var o in list) o.IsSelected = ReferenceEquals(o, option);
+        if (option.Kind == "audio") _engine?.PreferAudioLanguage(option.Language);
         if (option.Kind != "text" || _currentSourceIndex >= Sources.Count) return;
         HasSubtitles = option.Url is not null;
         KeepPosition();

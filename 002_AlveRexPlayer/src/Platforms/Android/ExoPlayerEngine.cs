@@ -34,6 +34,8 @@ public sealed class ExoPlayerEngine : IDisposable, IPlayerListener
     public event Action<bool>? IsPlayingChanged;
     /// <summary>Raised when the loaded media has an audio track and no video track.</summary>
     public event Action? AudioOnlyDetected;
+    /// <summary>Raised with the audio tracks (label, language) of the loaded media.</summary>
+    public event Action<IReadOnlyList<(string? Label, string? Language)>>? AudioTracksChanged;
 
     public bool IsPlaying => _player.IsPlaying;
     public long PositionMs => _player.CurrentPosition;
@@ -91,6 +93,8 @@ public sealed class ExoPlayerEngine : IDisposable, IPlayerListener
     public void Pause() => _player.Pause();
     public void Stop() => _player.Stop();
     public void SeekTo(long positionMs) => _player.SeekTo(positionMs);
+    public void PreferAudioLanguage(string? language) =>
+        _player.TrackSelectionParameters = _player.TrackSelectionParameters.BuildUpon().SetPreferredAudioLanguage(language).Build();
 
     public void Dispose()
     {
@@ -113,5 +117,7 @@ public sealed class ExoPlayerEngine : IDisposable, IPlayerListener
     {
         if (tracks.ContainsType(C.TrackTypeAudio) && !tracks.ContainsType(C.TrackTypeVideo))
             AudioOnlyDetected?.Invoke();
+        AudioTracksChanged?.Invoke([.. tracks.Groups.Where(g => g.Type == C.TrackTypeAudio)
+            .SelectMany(g => Enumerable.Range(0, g.Length).Select(g.GetTrackFormat)).Select(f => (f.Label, f.Language))]);
     }
 }

@@ -17,6 +17,7 @@ public interface IPlayer
     float Volume { get; set; }
     PlaybackException? PlayerError { get; }
     Tracks CurrentTracks { get; }
+    TrackSelectionParameters TrackSelectionParameters { get; set; }
 
     void AddListener(IPlayerListener listener);
     void RemoveListener(IPlayerListener listener);

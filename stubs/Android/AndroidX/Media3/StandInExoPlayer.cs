@@ -1,13 +1,15 @@
-// Stands in for ExoPlayer's player and renderers (what ExoPlayerBuilder.Build returns). It records the media item,
-// request headers and start position it was given, fetches the media URL over HTTP with those headers and reports
-// through its listeners, on the thread it was built on: ready (audio-only when the content type is audio/*) when the
-// server serves media, or a PlaybackException when the request fails, answers an error status or serves a web page.
-// Position advances with the wall clock while playing. Stand-in readouts for the host: LastCreated, CurrentMediaItem,
-// RequestHeaders, RequestedStartPositionMs, ContentType.
+// Stands in for ExoPlayer's player and renderers (what ExoPlayerBuilder.Build returns). It records the media item (with
+// its subtitle files), request headers, start position and track selection parameters it was given, fetches the media
+// URL over HTTP with those headers and reports through its listeners, on the thread it was built on: ready (audio-only
+// when the content type is audio/*; the audio renditions an HLS master playlist declares, else one audio track) when
+// the server serves media, or a PlaybackException when the request fails, answers an error status or serves a web
+// page. Position advances with the wall clock while playing. Stand-in readouts for the host: LastCreated,
+// CurrentMediaItem, RequestHeaders, RequestedStartPositionMs, ContentType.
 using System.Diagnostics;
 using System.Globalization;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using Android.OS;
 using AndroidX.Media3.Common;
 using AndroidX.Media3.DataSource;
@@ -51,6 +53,7 @@ public sealed class StandInExoPlayer : IExoPlayer
     public long Duration { get; private set; } = C.TimeUnset;
     public PlaybackException? PlayerError { get; private set; }
     public Tracks CurrentTracks { get; private set; } = Tracks.Empty;
+    public TrackSelectionParameters TrackSelectionParameters { get; set; } = TrackSelectionParameters.Default;
     public float Volume { get => _volume; set => _volume = Math.Clamp(value, 0f, 1f); }
 
     public bool PlayWhenReady
@@ -132,8 +135,10 @@ public sealed class StandInExoPlayer : IExoPlayer
             var head = await ReadHeadAsync(await response.Content.ReadAsStreamAsync());
             if (type.Contains("html", StringComparison.OrdinalIgnoreCase) || head.TrimStart().StartsWith('<'))
                 throw new PlaybackException("None of the available extractors could read the stream.", null, PlaybackException.ErrorCodeParsingContainerUnsupported);
+            Format[] audio = [.. Regex.Matches(head, "#EXT-X-MEDIA:TYPE=AUDIO.*").Select(m => new Format(Attribute(m.Value, "NAME"), Attribute(m.Value, "LANGUAGE")))];
+            var audioGroup = new Tracks.Group(C.TrackTypeAudio, audio.Length > 0 ? audio : [new Format(null, null)]);
             var tracks = type.StartsWith("audio/", StringComparison.OrdinalIgnoreCase)
-                ? new Tracks(C.TrackTypeAudio) : new Tracks(C.TrackTypeAudio, C.TrackTypeVideo);
+                ? new Tracks(audioGroup) : new Tracks(audioGroup, new Tracks.Group(C.TrackTypeVideo, new Format(null, null)));
             UiThread.Post(_looper, () => OnLoaded(generation, type, tracks, PlaylistDurationMs(head)));
         }
         catch (Exception e)
@@ -152,6 +157,9 @@ public sealed class StandInExoPlayer : IExoPlayer
         while (total < buffer.Length && (read = await stream.ReadAsync(buffer.AsMemory(total))) > 0) total += read;
         return Encoding.UTF8.GetString(buffer, 0, total);
     }
+
+    private static string? Attribute(string tag, string name) =>
+        Regex.Match(tag, $"[:,]{name}=\"([^\"]*)\"") is { Success: true } m ? m.Groups[1].Value : null;
 
     /// <summary>Length of an HLS media playlist that has an end (sum of its #EXTINF durations); unset otherwise.</summary>
     private static long PlaylistDurationMs(string text)
