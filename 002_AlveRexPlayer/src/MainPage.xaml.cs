@@ -148,10 +148,14 @@ public partial class MainPage : ContentPage, IQueryAttributable
         return trigger;
     }
 
+    /// <summary>
+    /// Holds a BannerAdView of the bound ad unit, made anew when the unit changes so that its handler loads it.
+    /// </summary>
     private sealed class BannerHost : ContentView
     {
         public static readonly BindableProperty AdUnitIdProperty =
-            BindableProperty.Create(nameof(AdUnitId), typeof(string), typeof(BannerHost));
+            BindableProperty.Create(nameof(AdUnitId), typeof(string), typeof(BannerHost),
+                propertyChanged: (host, _, id) => ((BannerHost)host).Content = new Views.BannerAdView { AdUnitId = (string)id });
 
         public string AdUnitId
         {

@@ -10,10 +10,13 @@ using AlveRex.Shared;
 using AlveRex.Shared.Dtos;
 using AlveRex.Tests.Support;
 using Android.Content;
+using Android.Gms.Ads;
 using Android.Views;
 using AndroidX.Media3.ExoPlayer;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Platform;
 using AlertDialog = Android.App.AlertDialog;
 
 namespace AlveRex.Tests.Player;
@@ -116,7 +119,7 @@ public class PlayerJobTests
         vm.ToggleLockCommand.Execute(null);
         Assert.False(vm.ShowSeekOverlay);
         Assert.True(vm.IsFullscreen);
-        // Behind the check: the source's subtitles, the master playlist's audio tracks.
+        // Behind the check: the source's subtitles, the master playlist's audio tracks, the served banner.
         using var run = await PlayerRun.CatalogAsync([PlayerRun.Source(Base + "media/vod/master.m3u8") with { SubtitleUrl = Base + "media/vod/s.vtt" }]);
         await run.UntilReadyAsync();
         Assert.Equal(Base + "media/vod/s.vtt", run.Renderer.CurrentMediaItem!.SubtitleConfigurations.Single().Uri.ToString());
@@ -125,6 +128,12 @@ public class PlayerJobTests
         Assert.Equal(["en"], run.Renderer.TrackSelectionParameters.PreferredAudioLanguages);
         run.Vm.SelectOption(run.Vm.TextOptions[0]);
         Assert.Empty(run.Renderer.CurrentMediaItem!.SubtitleConfigurations);
+        await Wait.Until(() => run.Vm.HasBanner, what: "the banner unit");
+        var shown = new MainPage(run.Vm);
+        // The platform makes the banner's AdView; the stand-in answers no fill, which collapses it.
+        var ad = (AdView)shown.GetVisualTreeDescendants().OfType<BannerAdView>().Single().ToHandler(new MauiContext(PlayerApp.Services)).PlatformView!;
+        Assert.Equal("ca-app-pub-3940256099942544/6300978111", ad.AdUnitId);
+        await Wait.Until(() => ad.Visibility == ViewStates.Gone, what: "the banner load");
     }
 
     [Fact]
