@@ -119,7 +119,7 @@ public class PlayerJobTests
         vm.ToggleLockCommand.Execute(null);
         Assert.False(vm.ShowSeekOverlay);
         Assert.True(vm.IsFullscreen);
-        // Behind the check: the source's subtitles, the master playlist's audio tracks, the served banner.
+        // Behind the check: the source's subtitles, the master playlist's audio tracks, the served banner and logo mask.
         using var run = await PlayerRun.CatalogAsync([PlayerRun.Source(Base + "media/vod/master.m3u8") with { SubtitleUrl = Base + "media/vod/s.vtt" }]);
         await run.UntilReadyAsync();
         Assert.Equal(Base + "media/vod/s.vtt", run.Renderer.CurrentMediaItem!.SubtitleConfigurations.Single().Uri.ToString());
@@ -130,6 +130,7 @@ public class PlayerJobTests
         Assert.Empty(run.Renderer.CurrentMediaItem!.SubtitleConfigurations);
         await Wait.Until(() => run.Vm.HasBanner, what: "the banner unit");
         var shown = new MainPage(run.Vm);
+        Assert.True(shown.FindByName<Image>("LogoMask") is { IsVisible: true, Source: UriImageSource { Uri.AbsolutePath: "/media/img/logo.png" } });
         // The platform makes the banner's AdView; the stand-in answers no fill, which collapses it.
         var ad = (AdView)shown.GetVisualTreeDescendants().OfType<BannerAdView>().Single().ToHandler(new MauiContext(PlayerApp.Services)).PlatformView!;
         Assert.Equal("ca-app-pub-3940256099942544/6300978111", ad.AdUnitId);
