@@ -129,6 +129,8 @@ public class PlayerJobTests
         run.Vm.SelectOption(run.Vm.TextOptions[0]);
         Assert.Empty(run.Renderer.CurrentMediaItem!.SubtitleConfigurations);
         await Wait.Until(() => run.Vm.HasBanner, what: "the banner unit");
+        // The ads list fetched behind the check is forgotten (PlayerAdsService keeps it for the process).
+        typeof(PlayerAdsService).GetField("_active", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, null);
         var shown = new MainPage(run.Vm);
         Assert.True(shown.FindByName<Image>("LogoMask") is { IsVisible: true, Source: UriImageSource { Uri.AbsolutePath: "/media/img/logo.png" } });
         // The platform makes the banner's AdView; the stand-in answers no fill, which collapses it.
