@@ -50,6 +50,10 @@ public partial class MaintenancePage : ContentPage
             if (Application.Current?.Windows.Count > 0)
                 Application.Current.Windows[0].Page = appShell;
         }
+        catch (Exception)
+        {
+            // A failed fetch leaves the wall as it is, so the user can retry.
+        }
         finally
         {
             _checking = false;

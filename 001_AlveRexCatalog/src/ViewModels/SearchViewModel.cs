@@ -51,6 +51,7 @@ public partial class SearchViewModel : ObservableObject
 
         if (string.IsNullOrWhiteSpace(query))
         {
+            IsSearching = false;
             Results.Clear();
             OnPropertyChanged(nameof(HasNoResults));
             return;
@@ -100,7 +101,8 @@ public partial class SearchViewModel : ObservableObject
         catch { /* keep existing results (cached or empty) on network failure */ }
         finally
         {
-            IsSearching = false;
+            // A cancelled search leaves the spinner to the newer one.
+            if (!ct.IsCancellationRequested) IsSearching = false;
             OnPropertyChanged(nameof(HasNoResults));
         }
     }

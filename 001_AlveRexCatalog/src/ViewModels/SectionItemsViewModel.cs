@@ -145,7 +145,7 @@ public partial class SectionItemsViewModel : ObservableObject
         if (IsRefreshing) return;
         IsRefreshing = true;
         // الحمل الأول (مافيش عناصر لسه): شاشة الحمل الكاملة؛ عند الإعادة والداتا موجودة من قبل بنكتفي بمؤشر الـ refresh
-        if (Items.Count == 0)
+        if (Items.Count == 0 && PosterItems.Count == 0)
         {
             IsBusy = true;
             OnPropertyChanged(nameof(ShowLoadingOverlay));

@@ -125,9 +125,9 @@ public partial class SocialStreamsViewModel : ObservableObject
     [RelayCommand]
     public async Task LoadAsync()
     {
-        // Overlapping loads are dropped. A platform picked mid-load changes SelectedPlatform, but
-        // no fetch follows for it.
+        // Overlapping loads are dropped. A platform picked mid-load is fetched once this load ends.
         if (IsBusy) return;
+        var requested = SelectedPlatform;
 
         IsBusy = true;
         // HasNoStreams is computed, so it is raised by hand after each IsBusy change.
@@ -149,6 +149,7 @@ public partial class SocialStreamsViewModel : ObservableObject
             IsBusy = false;
             OnPropertyChanged(nameof(HasNoStreams));
         }
+        if (SelectedPlatform != requested) await LoadAsync();
     }
 
     [RelayCommand]
