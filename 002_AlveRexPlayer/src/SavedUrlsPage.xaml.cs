@@ -72,10 +72,10 @@ public partial class SavedUrlsPage : ContentPage
             }
         }
 
-        // Cleared first so returning from AddUrlPage shows the store's current list without
-        // duplicates.
-        _entries.Clear();
+        // Cleared after the load, so returning from AddUrlPage (or an overlapping appearance) shows
+        // the store's current list without duplicates.
         var list = await _store.LoadAsync();
+        _entries.Clear();
         foreach (var e in list) _entries.Add(e);
 
         EmptyLabel.IsVisible = _entries.Count == 0;

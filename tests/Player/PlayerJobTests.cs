@@ -101,6 +101,36 @@ public class PlayerJobTests
         await run.Vm.StartAsync(new TokenPlayRequestDto("ch", token, false, 0, "Channel", 1, "dev-p4"));
         await run.UntilReadyAsync();
         Assert.Equal([$"error {Base}media/gone/ch1-hd.m3u8", $"ready {Base}media/live/ch1-sd.m3u8"], run.Outcomes.Distinct());
+
+        // A source picked while the one before it still resolves keeps playing, whether that resolver takes the token or not.
+        var port = new Uri(Base).Port;
+        foreach (var (page, resolver) in new (string, Func<HttpClient, object>)[]
+            { ($"http://127.0.0.21:{port}/match/12", h => new FootArchivesStreamResolver(h)), ($"http://127.0.0.22:{port}/watch/film-1", h => new CimaLightStreamResolver(h)) })
+        {
+            var held = new Held();
+            using var picked = PlayerRun.Catalog([PlayerRun.Source(page), PlayerRun.Source(Base + "media/vod/picked.m3u8")], more: resolver(new HttpClient(held)));
+            await held.Arrived.Task;
+            picked.Vm.SelectSourceCommand.Execute(picked.Vm.SourceItems[1]);
+            await picked.UntilReadyAsync();
+            held.Release.SetResult();
+            await picked.Started;
+            Assert.Equal((Base + "media/vod/picked.m3u8", Base + "media/vod/picked.m3u8", null),
+                (picked.Renderer.CurrentMediaItem?.Uri, picked.Vm.Sources[1].StreamUrl, picked.Vm.StatusMessage));
+        }
+    }
+
+    /// <summary>Holds a resolver's request until the test releases it, as a slow site does.</summary>
+    private sealed class Held() : DelegatingHandler(new HttpClientHandler())
+    {
+        public TaskCompletionSource Arrived { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        public TaskCompletionSource Release { get; } = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct)
+        {
+            Arrived.TrySetResult();
+            await Release.Task;
+            return await base.SendAsync(request, ct);
+        }
     }
 
     [Fact]

@@ -101,12 +101,22 @@ public sealed class PlayerRun : IDisposable
         vm.AttachEngine(Engine);
     }
 
+    /// <summary>The start of a run made by <see cref="Catalog"/>, until its first source's attempt ends.</summary>
+    public Task Started { get; private set; } = Task.CompletedTask;
+
     /// <summary>A catalog request whose server answer carries the given sources (from the backend's sites).</summary>
     public static async Task<PlayerRun> CatalogAsync(PlaySourceDto[] sources, bool seekable = true, int start = 0, string type = "Movie", params object[] more)
     {
+        var run = Catalog(sources, seekable, start, type, more);
+        await run.Started;
+        return run;
+    }
+
+    public static PlayerRun Catalog(PlaySourceDto[] sources, bool seekable = true, int start = 0, string type = "Movie", params object[] more)
+    {
         var answer = new StreamResolveResultDto(false, null, new PlayRequestDto("t", seekable, start, type, 1, [.. sources]));
         var run = new PlayerRun(PlayerApp.ViewModel(new Answering(answer), more));
-        await run.Vm.StartAsync(new TokenPlayRequestDto("t", "tok", seekable, start, type, 1, "dev-tests"));
+        run.Started = run.Vm.StartAsync(new TokenPlayRequestDto("t", "tok", seekable, start, type, 1, "dev-tests"));
         return run;
     }
 

@@ -45,8 +45,8 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // still awaiting for an older source stops instead of finishing late.
         _sourceResolveCts?.Cancel();
         _sourceResolveCts?.Dispose();
-        // A fresh token is made for every attempt and shared by all resolvers below that accept
-        // one.
+        // A fresh token is made for every attempt and shared by all resolvers below; those that
+        // take none are awaited with it, so a stale attempt stops when it is cancelled.
         _sourceResolveCts = new CancellationTokenSource();
         var resolveToken = _sourceResolveCts.Token;
         // Work on a local copy. The list entry is overwritten at chosen points so that retries and
@@ -515,7 +515,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // Catch-all for /cat/ URLs
         if (_isCatalogSource && source.StreamUrl.Contains("/cat/", StringComparison.OrdinalIgnoreCase))
         {
-            var catResolved = await ResolveCatGatewayAsync(source);
+            var catResolved = await ResolveCatGatewayAsync(source).WaitAsync(resolveToken);
             if (catResolved is not null)
             {
                 source = catResolved;
@@ -527,7 +527,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         if (_isCatalogSource && DailymotionStreamResolver.IsSupportedUrl(source.StreamUrl))
         {
             StatusMessage = "جاري استخراج رابط Dailymotion...";
-            var dailymotionResult = await _dailymotionResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent);
+            var dailymotionResult = await _dailymotionResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken);
             // A Dailymotion failure skips to the next source instead of trying the remaining
             // blocks.
             if (dailymotionResult is null)
@@ -557,7 +557,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         if (_isCatalogSource && FootArchivesStreamResolver.IsSupportedUrl(source.StreamUrl, _settingsService.GetCurrentSettings().FootArchivesHosts))
         {
             StatusMessage = "جاري تجهيز الشوط من جهازك...";
-            var footResult = await _footArchivesResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, default, _settingsService.GetCurrentSettings().FootArchivesHosts);
+            var footResult = await _footArchivesResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken, _settingsService.GetCurrentSettings().FootArchivesHosts);
             // A failure here also moves on to the next source on the main thread.
             if (footResult is null)
             {
@@ -585,7 +585,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // CimaLight watch pages need their embedded stream resolved phone-side.
         if (_isCatalogSource && CimaLightStreamResolver.IsWatchPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().CimaLightHosts))
         {
-            var cimaLightStream = await _cimaLightResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().CimaLightHosts);
+            var cimaLightStream = await _cimaLightResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().CimaLightHosts).WaitAsync(resolveToken);
             if (cimaLightStream is not null)
             {
                 source = source with
@@ -729,7 +729,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                 };
                 Sources[_currentSourceIndex] = source;
             }
-            else if (await _xstreamEmbedResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent) is { } xstreamStream)
+            else if (await _xstreamEmbedResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent).WaitAsync(resolveToken) is { } xstreamStream)
             {
                 source = source with
                 {
@@ -816,7 +816,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         if (_isCatalogSource && ElahmadStreamResolver.IsGlarbUrl(source.StreamUrl))
         {
             var glarbPlayable = await _elahmadResolver.ResolveMasterUrlAsync(
-                source.StreamUrl, source.Playback.UserAgent, source.Playback.Referer);
+                source.StreamUrl, source.Playback.UserAgent, source.Playback.Referer).WaitAsync(resolveToken);
             if (glarbPlayable is not null)
             {
                 source = source with { StreamUrl = glarbPlayable, StreamType = "hls" };
@@ -847,7 +847,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // Filemoon
         if (_isCatalogSource && FilemoonStreamResolver.IsSupportedUrl(source.StreamUrl, _settingsService.GetCurrentSettings().FilemoonHosts))
         {
-            var filemoonStream = await _filemoonResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().FilemoonHosts);
+            var filemoonStream = await _filemoonResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().FilemoonHosts).WaitAsync(resolveToken);
             if (filemoonStream is not null)
             {
                 source = source with
@@ -983,7 +983,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // LockPop
         if (_isCatalogSource && LockpopStreamResolver.IsSupportedUrl(source.StreamUrl, _settingsService.GetCurrentSettings().LockpopHosts))
         {
-            var lockpopStream = await _lockpopResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().LockpopHosts);
+            var lockpopStream = await _lockpopResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().LockpopHosts).WaitAsync(resolveToken);
             if (lockpopStream is not null)
             {
                 source = source with
@@ -1086,7 +1086,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // ParsaTV — extract now and ship the resolved URL.
         if (_isCatalogSource && ParsaTvStreamResolver.IsChannelPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().ParsaTvHosts))
         {
-            var parsaTvUrl = await _parsaTvResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().ParsaTvHosts);
+            var parsaTvUrl = await _parsaTvResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().ParsaTvHosts).WaitAsync(resolveToken);
             if (parsaTvUrl is not null)
             {
                 source = source with
@@ -1120,7 +1120,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // QanwatLive channel pages
         if (_isCatalogSource && QanwatLiveStreamResolver.IsChannelPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().QanwatLiveHosts))
         {
-            var qanwatResolved = await _qanwatLiveResolver.ResolvePageAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().QanwatLiveHosts);
+            var qanwatResolved = await _qanwatLiveResolver.ResolvePageAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().QanwatLiveHosts).WaitAsync(resolveToken);
             if (qanwatResolved is not null)
             {
                 source = source with
@@ -1140,7 +1140,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // Qfilm watch pages
         if (_isCatalogSource && QfilmStreamResolver.IsWatchPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().QfilmHosts))
         {
-            var qfilmStream = await _qfilmResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().QfilmHosts);
+            var qfilmStream = await _qfilmResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().QfilmHosts).WaitAsync(resolveToken);
             if (qfilmStream is not null)
             {
                 source = source with
@@ -1159,7 +1159,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
 
         if (_isCatalogSource && QuotarevivalStreamResolver.IsSupportedUrl(source.StreamUrl, _settingsService.GetCurrentSettings().QuotarevivalHosts))
         {
-            var quotaStream = await _quotarevivalResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().QuotarevivalHosts);
+            var quotaStream = await _quotarevivalResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().QuotarevivalHosts).WaitAsync(resolveToken);
             if (quotaStream is not null)
             {
                 source = source with
@@ -1281,7 +1281,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // Wecima watch pages
         if (_isCatalogSource && WecimaStreamResolver.IsWatchPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().WecimaHosts))
         {
-            var wecimaStream = await _wecimaResolver.ResolvePageAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().WecimaHosts);
+            var wecimaStream = await _wecimaResolver.ResolvePageAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().WecimaHosts).WaitAsync(resolveToken);
             if (wecimaStream is not null)
             {
                 source = source with
@@ -1301,7 +1301,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // WorldsTv mobile channel pages
         if (_isCatalogSource && WorldsTvMobileStreamResolver.IsChannelPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().WorldsTvMobileHosts))
         {
-            var worldsTvStream = await _worldsTvMobileResolver.ResolveAsync(source.StreamUrl, _settingsService.GetCurrentSettings().WorldsTvMobileHosts);
+            var worldsTvStream = await _worldsTvMobileResolver.ResolveAsync(source.StreamUrl, _settingsService.GetCurrentSettings().WorldsTvMobileHosts).WaitAsync(resolveToken);
             if (worldsTvStream is not null)
             {
                 source = source with
@@ -1321,7 +1321,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // Wristpray live
         if (_isCatalogSource && WristprayStreamResolver.IsSupportedUrl(source.StreamUrl, _settingsService.GetCurrentSettings().WristprayHosts))
         {
-            var wristpray = await _wristprayResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().WristprayHosts);
+            var wristpray = await _wristprayResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().WristprayHosts).WaitAsync(resolveToken);
             if (wristpray is not null)
             {
                 source = source with
@@ -1337,7 +1337,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // Aflaam — اختيار أعلى جودة من قائمة الجودات.
         if (_isCatalogSource && AflaamStreamResolver.IsSupportedPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().AflaamHosts))
         {
-            var aflaamPage = await _aflaamResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().AflaamHosts);
+            var aflaamPage = await _aflaamResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().AflaamHosts).WaitAsync(resolveToken);
             // The variant with the greatest Height wins. A null page or an empty variant list
             // leaves the source unchanged.
             var bestVariant = aflaamPage?.Variants.OrderByDescending(variant => variant.Height).FirstOrDefault();
@@ -1390,7 +1390,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         }
         else if (_isCatalogSource && AlooyTvStreamResolver.IsWatchPageUrl(source.StreamUrl, _settingsService.GetCurrentSettings().AlooyTvHosts))
         {
-            var alooyWatchUrl = await _alooyTvResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().AlooyTvHosts);
+            var alooyWatchUrl = await _alooyTvResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().AlooyTvHosts).WaitAsync(resolveToken);
             if (alooyWatchUrl is not null)
             {
                 source = source with { StreamUrl = alooyWatchUrl, StreamType = "hls" };
@@ -1445,7 +1445,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
 
         if (!_isCatalogSource && GenericM3u8PageResolver.IsSupportedUrl(source.StreamUrl))
         {
-            var genericStream = await _genericM3u8Resolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent);
+            var genericStream = await _genericM3u8Resolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken);
             if (genericStream is not null)
             {
                 source = source with
