@@ -5,7 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace AlveRex.Catalog;
 
 /// <summary>
-/// 🆕 يعرض رسالة الصيانة إذا علمنا (من GeneralSettingsService) إن بيئة الإنتاج في maintenance mode.
+/// يعرض رسالة الصيانة إذا علمنا (من GeneralSettingsService) إن بيئة الإنتاج في maintenance mode.
 /// يعيد المحاولة عند الضغط على الزرار — لو رجع السيرفر، يحمّل الشل.
 /// </summary>
 public partial class MaintenancePage : ContentPage

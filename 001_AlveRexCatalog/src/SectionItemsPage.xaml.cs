@@ -40,9 +40,9 @@ public partial class SectionItemsPage : ContentPage
         {
 
             PropertyName = "Kind",
-            KeySelector = (object obj1) =>
+            KeySelector = (object obj) =>
             {
-                var item = obj1 as ViewModels.SectionItemVm;
+                var item = obj as ViewModels.SectionItemVm;
                 return item?.Kind;
             },
 

@@ -59,16 +59,16 @@ namespace AlveRex.Catalog
 
         private void OnEpisodesScrolled(object? sender, ItemsViewScrolledEventArgs e)
         {
-            var currentY = e.FirstVisibleItemIndex;
+            var firstVisibleIndex = e.FirstVisibleItemIndex;
 
             // Scrolling down the list makes the header tappable again; scrolling up makes it
             // ignore touches. An unchanged index leaves it as it is.
-            if (currentY > _lastFirstVisibleIndex)
+            if (firstVisibleIndex > _lastFirstVisibleIndex)
                 HeaderBar.InputTransparent = false;
-            else if (currentY < _lastFirstVisibleIndex)
+            else if (firstVisibleIndex < _lastFirstVisibleIndex)
                 HeaderBar.InputTransparent = true;
 
-            _lastFirstVisibleIndex = currentY;
+            _lastFirstVisibleIndex = firstVisibleIndex;
         }
 
         private int _lastFirstVisibleIndex;

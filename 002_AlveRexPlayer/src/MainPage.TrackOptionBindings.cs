@@ -36,14 +36,13 @@ namespace AlveRex.Player
             /// The flag is always true, even for a null option, so the option itself is always
             /// treated as present.
             /// </summary>
-            private static System.ValueTuple<AlveRex.Player.Services.TrackOption, bool> GetTrackOption(AlveRex.Player.Services.TrackOption option) { return new System.ValueTuple<AlveRex.Player.Services.TrackOption, bool>(option, true); }
+            private static (TrackOption, bool) GetTrackOption(TrackOption option) { return (option, true); }
             /// <summary>
-            /// Cast to object makes the null test a reference check that no equality operator on
-            /// TrackOption can change. A null option returns default, whose false flag marks no
-            /// value, so DisplayLabel is never read on null.
+            /// A null option returns default, whose false flag marks no value, so DisplayLabel is
+            /// never read on null.
             /// </summary>
-            private static System.ValueTuple<string, bool> GetDisplayLabel(AlveRex.Player.Services.TrackOption option) { return ((object)option) == null ? default(System.ValueTuple<string, bool>) : new System.ValueTuple<string, bool>(option.DisplayLabel, true); }
-            private static object ToObject(AlveRex.Player.Services.TrackOption option) { return option; }
+            private static (string, bool) GetDisplayLabel(TrackOption option) { return option is null ? default : (option.DisplayLabel, true); }
+            private static object ToObject(TrackOption option) { return option; }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the third-party sites that the player's stream resolvers read (issue 6): each site
+// Stand-in for the third-party sites that the player's stream resolvers read: each site
 // answers on its own loopback host, taken from the settings' *Hosts values (seed/settings.json) or,
 // for resolvers without a host list, from seed/sites.json. Pages have the shape each resolver reads
 // and lead to media served here too (/media/NAME.m3u8 playlists and their .ts segments, mp4 bytes);

@@ -42,7 +42,7 @@ public static class HeadlessHost
     /// <summary>Resolves the app, creates its window and gives it a handler, as the platform does at start.</summary>
     public static Window Open(MauiApp app)
     {
-        var application = (IApplication)app.Services.GetRequiredService<IApplication>();
+        var application = app.Services.GetRequiredService<IApplication>();
         var window = (Window)application.CreateWindow(null);
         var handler = new HostWindowHandler();
         handler.SetMauiContext(new MauiContext(app.Services));

@@ -70,7 +70,7 @@ public class CatalogJobTests
         var home = await HomeAsync();
         var channels = Assert.IsType<ProductSectionViewModel>(home.Sections.First(s => s.Title == "القنوات المباشرة"));
         Assert.IsType<OtherProductSectionViewModel>(home.Sections.First(s => s.Title == "ملخصات"));
-        var rows = Find<CollectionView>((Page)CatalogApp.Shell.CurrentPage)!;
+        var rows = Find<CollectionView>(CatalogApp.Shell.CurrentPage)!;
         var row = (View)((DataTemplateSelector)rows.ItemTemplate).SelectTemplate(channels, rows).CreateContent();
         row.BindingContext = channels;
         var scrolled = new List<int>();
@@ -82,7 +82,7 @@ public class CatalogJobTests
         channels.ScrollToPreviousCommand.Execute(null);
         Assert.Equal([1, 0], scrolled);
 
-        var field = Find<Entry>(((Page)CatalogApp.Shell.CurrentPage).FindByName<SearchControl>("SearchField"))!;
+        var field = Find<Entry>(CatalogApp.Shell.CurrentPage.FindByName<SearchControl>("SearchField"))!;
         field.Text = "News";
         ((IEntry)field).Completed();
         var search = (SearchViewModel)(await PageAsync<SearchPage>()).BindingContext;

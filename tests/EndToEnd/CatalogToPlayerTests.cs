@@ -15,7 +15,7 @@ using PlayerPage = AlveRex.Player.MainPage;
 
 namespace AlveRex.Tests.EndToEnd;
 
-/// <summary>Issue 7: play from the catalog (C16) reaches the player (P3, P4, P6) and comes back to the series page (C6).</summary>
+/// <summary>Play from the catalog (C16) reaches the player (P3, P4, P6) and comes back to the series page (C6).</summary>
 [Collection("player")]
 public class CatalogToPlayerTests
 {

@@ -56,7 +56,7 @@ public class PlayerJobTests
         var entry = (await PlayerApp.Services.GetRequiredService<SavedUrlsStore>().LoadAsync()).First(e => e.Title == "قناة محفوظة");
         Call(list, "OnEntryTapped", new Label { BindingContext = entry }, new TappedEventArgs(null));
         var player = await PageAsync<MainPage>();
-        await Wait.Until(() => Renderer(player) is { PlaybackState: 3, CurrentMediaItem.Uri: var u } && u == entry.Url, what: "playback");
+        await Wait.Until(() => Renderer(player) is { PlaybackState: AndroidX.Media3.Common.IPlayer.StateReady, CurrentMediaItem.Uri: var u } && u == entry.Url, what: "playback");
     }
 
     [Fact]

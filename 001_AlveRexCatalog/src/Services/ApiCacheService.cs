@@ -20,7 +20,7 @@ public class ApiCacheService
         return Path.Combine(dir, Uri.EscapeDataString(key) + ".json");
     }
 
-    /// <summary>The cached value (also readable as Item1) and its save time, or null.</summary>
+    /// <summary>The cached value and its save time, or null.</summary>
     public async Task<(T Value, DateTime SavedAt)?> GetAsync<T>(string key)
     {
         try

@@ -36,8 +36,7 @@ public partial class NewsDetailViewModel : ObservableObject
         IsBusy = true;
         try
         {
-            var d = await _api.GetNewsDetailAsync(NewsId);
-            Item = d;
+            Item = await _api.GetNewsDetailAsync(NewsId);
             // DisplayTitle is computed, so setting Item alone does not notify bindings of it.
             OnPropertyChanged(nameof(DisplayTitle));
         }

@@ -11,10 +11,10 @@ namespace AlveRex.Catalog.ViewModels;
 /// </summary>
 public partial class PlayerRankingViewModel : ObservableObject
 {
+    private readonly ApiService _api;
     /// <summary>
     /// Only the load whose token is still stored here may clear IsBusy in its finally block.
     /// </summary>
-    private readonly ApiService _api;
     private CancellationTokenSource? _loadCts;
 
     public ObservableCollection<PlayerRankingRowVm> Rows { get; } = new();

@@ -54,8 +54,7 @@ public partial class QuranRecitersViewModel : ObservableObject
         HasError = false;
         try
         {
-            var reciters = await _quranApi.GetRecitersAsync();
-            _allReciters = reciters;
+            _allReciters = await _quranApi.GetRecitersAsync();
             ApplyFilter();
         }
         catch

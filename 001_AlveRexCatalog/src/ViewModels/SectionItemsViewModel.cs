@@ -194,27 +194,27 @@ public partial class SectionItemsViewModel : ObservableObject
         if (item.Kind == "Category")
         {
             // The title is escaped for the query string, and a null title becomes empty.
-            await Shell.Current.GoToAsync($"{"CategoryPage"}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
+            await Shell.Current.GoToAsync($"{nameof(CategoryPage)}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
         }
         else if (item.Kind == "Series")
         {
-            await Shell.Current.GoToAsync($"{"SeriesDetailPage"}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
+            await Shell.Current.GoToAsync($"{nameof(SeriesDetailPage)}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
         }
         else if (item.Kind == "Movie" && item.DurationSeconds == 0)
         {
-            await Shell.Current.GoToAsync($"{"MovieDetailPage"}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
+            await Shell.Current.GoToAsync($"{nameof(MovieDetailPage)}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
         }
         else if (item.Kind == "StandingsGroup")
         {
-            await Shell.Current.GoToAsync($"{"StandingsPage"}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
+            await Shell.Current.GoToAsync($"{nameof(StandingsPage)}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
         }
         else if (item.Kind == "PlayerRankingGroup")
         {
-            await Shell.Current.GoToAsync($"{"PlayerRankingPage"}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
+            await Shell.Current.GoToAsync($"{nameof(PlayerRankingPage)}?id={item.Id}&title={Uri.EscapeDataString(item.Title ?? "")}");
         }
         else if (item.Kind == "Match")
         {
-            await Shell.Current.GoToAsync($"{"MatchDetailPage"}?id={item.Id}");
+            await Shell.Current.GoToAsync($"{nameof(MatchDetailPage)}?id={item.Id}");
         }
         else if (item.HasBody)
         {

@@ -60,7 +60,7 @@ public partial class SeriesDetailViewModel : ObservableObject
         // Cached episodes are applied first so the page fills before the network call. The fresh
         // list then rebuilds the seasons from scratch.
         var cached = await _cache.GetAsync<List<EpisodeDto>>(CacheKey);
-        if (cached?.Item1 is { } cachedEpisodes)
+        if (cached?.Value is { } cachedEpisodes)
         {
             try { await ApplyEpisodes(cachedEpisodes); }
             catch (Exception) { }

@@ -26,7 +26,7 @@ public class SocialStreamItemVm
     public int ViewerCount { get; }
     public bool IsLive { get; }
 
-    // ✅ الصورة المعروضة في الكرت:
+    // الصورة المعروضة في الكرت:
     // إذا LIVE: نعرض الثمبنيل — إذا OFFLINE أو لا يوجد ثمبنيل: نعرض الصورة الشخصية
     public string? DisplayImageUrl => (IsLive && !string.IsNullOrWhiteSpace(ThumbnailUrl))
         ? ThumbnailUrl
@@ -59,7 +59,7 @@ public class SocialStreamItemVm
     /// </summary>
     public string PlatformTextColor => Platform == "Kick" ? "#000000" : "#ffffff";
 
-    // ✅ حالة البث الحقيقية مصدرها API فقط
+    // حالة البث الحقيقية مصدرها API فقط
     public string StatusBadgeText  => IsLive ? "🔴 مباشر LIVE" : "⚪ غير متاح OFFLINE";
     public string StatusBadgeColor => IsLive ? "#dc2626" : "#334155";
     public string StatusTextColor  => "#ffffff";

@@ -83,7 +83,7 @@ public partial class PlayerViewModel
         _ostoraResolver = Get<OstoraStreamResolver>(); _yasirTvResolver = Get<YasirTvStreamResolver>();
         _genericM3u8Resolver = Get<GenericM3u8PageResolver>(); _man1tedResolver = Get<Man1tedStreamResolver>();
         _wideIptvResolver = Get<WideIptvStreamResolver>(); _cdnLiveTvResolver = Get<CdnLiveTvStreamResolver>();
-        _myElitepResolver = Get<MyElitepStreamResolver>(); _forafileResolver = Get<ForaFileStreamResolver>();
+        _myElitepResolver = Get<MyElitepStreamResolver>(); _foraFileResolver = Get<ForaFileStreamResolver>();
         _youTubeLiveResolver = Get<YouTubeLiveStreamResolver>(); _btolatResolver = Get<BtolatStreamResolver>();
         _dailymotionResolver = Get<DailymotionStreamResolver>(); _footArchivesResolver = Get<FootArchivesStreamResolver>();
         _yacineResolver = Get<YacineStreamResolver>(); _ruyasResolver = Get<RuyasStreamResolver>();

@@ -276,13 +276,13 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                 // The extension test is a substring match anywhere in the URL, so a query string
                 // containing .mp4 also counts. When no stream extension matches, the URL is
                 // replaced but the type and headers are kept.
-                var isStreamUrl = new[] { ".m3u8", ".mpd", ".mp4", ".webm" }.Any(e => bestBtolat.StreamUrl.Contains(e, StringComparison.OrdinalIgnoreCase));
+                var isStreamUrl = new[] { ".m3u8", ".mpd", ".mp4", ".webm" }.Any(e => bestBtolat.MediaUrl.Contains(e, StringComparison.OrdinalIgnoreCase));
                 source = source with
                 {
-                    StreamUrl = bestBtolat.StreamUrl,
+                    StreamUrl = bestBtolat.MediaUrl,
                     StreamType = !isStreamUrl
                         ? source.StreamType
-                        : (new Uri(bestBtolat.StreamUrl).AbsolutePath.EndsWith(".mp4", StringComparison.OrdinalIgnoreCase) ? "mp4" : "hls"),
+                        : (new Uri(bestBtolat.MediaUrl).AbsolutePath.EndsWith(".mp4", StringComparison.OrdinalIgnoreCase) ? "mp4" : "hls"),
                     Playback = !isStreamUrl
                         ? source.Playback
                         : source.Playback with
@@ -461,7 +461,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         // ForaFile
         if (_isCatalogSource && ForaFileStreamResolver.IsSupportedUrl(source.StreamUrl, _settingsService.GetCurrentSettings().ForaFileHosts))
         {
-            var ffStream = await _forafileResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken, _settingsService.GetCurrentSettings().ForaFileHosts);
+            var ffStream = await _foraFileResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken, _settingsService.GetCurrentSettings().ForaFileHosts);
             if (ffStream is not null)
             {
                 source = source with
@@ -594,7 +594,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                     StreamType = "mp4",
                     Playback = source.Playback with
                     {
-                        Referer = cimaLightStream.MediaReferer,
+                        Referer = cimaLightStream.Referer,
                         UserAgent = cimaLightStream.UserAgent
                     },
                 };
@@ -875,7 +875,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
             {
                 source = source with
                 {
-                    StreamUrl = firstServer.StreamUrl,
+                    StreamUrl = firstServer.MediaUrl,
                     StreamType = "hls",
                 };
                 Sources[_currentSourceIndex] = source;
@@ -1046,7 +1046,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
             var okruResult = await _okRuResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken);
             // The first listed stream is used. Both the result and its stream must be non-null,
             // since the list can be empty.
-            var okruStream = okruResult?.Streams.FirstOrDefault();
+            var okruStream = okruResult?.AlternateSources.FirstOrDefault();
             if (okruResult is not null && okruStream is not null)
             {
                 source = source with
@@ -1129,7 +1129,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                     StreamType = "hls",
                     Playback = source.Playback with
                     {
-                        Referer = qanwatResolved.MediaReferer,
+                        Referer = qanwatResolved.Referer,
                         UserAgent = source.Playback.UserAgent,
                     },
                 };
@@ -1149,7 +1149,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                     StreamType = "mp4",
                     Playback = source.Playback with
                     {
-                        Referer = qfilmStream.MediaReferer,
+                        Referer = qfilmStream.Referer,
                         UserAgent = qfilmStream.UserAgent,
                     },
                 };
@@ -1265,7 +1265,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
         if (_isCatalogSource && VkStreamResolver.IsSupportedUrl(source.StreamUrl))
         {
             var vkResult = await _vkResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, resolveToken);
-            var vkStream = vkResult?.Streams.FirstOrDefault();
+            var vkStream = vkResult?.AlternateSources.FirstOrDefault();
             if (vkResult is not null && vkStream is not null)
             {
                 source = source with
@@ -1290,7 +1290,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                     StreamType = "hls",
                     Playback = source.Playback with
                     {
-                        Referer = wecimaStream.MediaReferer,
+                        Referer = wecimaStream.Referer,
                         UserAgent = source.Playback.UserAgent,
                     },
                 };
@@ -1340,7 +1340,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
             var aflaamPage = await _aflaamResolver.ResolveAsync(source.StreamUrl, source.Playback.UserAgent, _settingsService.GetCurrentSettings().AflaamHosts).WaitAsync(resolveToken);
             // The variant with the greatest Height wins. A null page or an empty variant list
             // leaves the source unchanged.
-            var bestVariant = aflaamPage?.Variants.OrderByDescending(variant => variant.Height).FirstOrDefault();
+            var bestVariant = aflaamPage?.AlternateSources.OrderByDescending(variant => variant.Height).FirstOrDefault();
             if (aflaamPage is not null && bestVariant is not null)
             {
                 source = source with
@@ -1349,7 +1349,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                     StreamType = "mp4",
                     Playback = source.Playback with
                     {
-                        Referer = aflaamPage.MediaReferer,
+                        Referer = aflaamPage.Referer,
                         UserAgent = aflaamPage.UserAgent,
                     },
                 };
@@ -1365,7 +1365,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
             {
                 source = source with
                 {
-                    StreamUrl = aflam4YouResult.PrimaryUrl,
+                    StreamUrl = aflam4YouResult.MediaUrl,
                     StreamType = "hls",
                     Playback = source.Playback with
                     {
@@ -1434,8 +1434,8 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
                         UserAgent = iframeStream.UserAgent,
                         Referer = iframeStream.Referer,
                         Origin = iframeStream.Origin,
-                        CustomHeadersJson = !string.IsNullOrEmpty(iframeStream.Cookie)
-                            ? JsonSerializer.Serialize(new Dictionary<string, string> { ["Cookie"] = iframeStream.Cookie })
+                        CustomHeadersJson = !string.IsNullOrEmpty(iframeStream.CookieHeader)
+                            ? JsonSerializer.Serialize(new Dictionary<string, string> { ["Cookie"] = iframeStream.CookieHeader })
                             : source.Playback.CustomHeadersJson,
                     },
                 };

@@ -38,7 +38,7 @@ public partial class PlayerViewModel : ObservableObject, IDisposable
     private readonly WideIptvStreamResolver _wideIptvResolver;
     private readonly CdnLiveTvStreamResolver _cdnLiveTvResolver;
     private readonly MyElitepStreamResolver _myElitepResolver;
-    private readonly ForaFileStreamResolver _forafileResolver;
+    private readonly ForaFileStreamResolver _foraFileResolver;
     private readonly YouTubeLiveStreamResolver _youTubeLiveResolver;
     private readonly BtolatStreamResolver _btolatResolver;
     private readonly DailymotionStreamResolver _dailymotionResolver;

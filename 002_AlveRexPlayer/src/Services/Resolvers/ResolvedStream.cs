@@ -20,12 +20,4 @@ public sealed record ResolvedStream(
     public string? DrmClearKeyJson { get; init; }
     /// <summary>Other streams of the same content: alternates, qualities or servers, best first.</summary>
     public IReadOnlyList<ResolvedStream> AlternateSources { get; init; } = [];
-
-    public string? Cookie => CookieHeader;
-    /// <summary>Referer the media host checks (the embed page the media came from).</summary>
-    public string? MediaReferer => Referer;
-    public string StreamUrl => MediaUrl;
-    public string PrimaryUrl => MediaUrl;
-    public IReadOnlyList<ResolvedStream> Streams => AlternateSources;
-    public IReadOnlyList<ResolvedStream> Variants => AlternateSources;
 }
